@@ -1,0 +1,67 @@
+using Android.Runtime;
+using Java.Util;
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using Android.Util;
+
+namespace TelteVio.Common {
+    public class Utils {
+        /// <summary>
+        /// Hashes the UTF-8 bytes. The result is always 64 lowercase hex characters.
+        /// </summary>
+        public static string GetSHA256StringHash(string source) {
+            string result = String.Empty;
+
+            SHA256 sha256 = SHA256.Create();
+            byte[] hashValue = sha256.ComputeHash(Encoding.UTF8.GetBytes(source));
+            result = ToHexString(hashValue);
+
+            return result;
+        }
+
+        /// <summary>
+        /// Two lowercase hex digits per byte. Example: {0x0A, 0xFF} gives "0aff". Null input gives
+        /// null, and an empty array gives "".
+        /// </summary>
+        public static string ToHexString(byte[] hex) {
+            if (hex == null) return null;
+            if (hex.Length == 0) return string.Empty;
+
+            var sb = new StringBuilder();
+            for (int i = 0; i < hex.Length; i++)
+                sb.Append(hex[i].ToString("x2"));
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// Current wall-clock time in the device's time zone.
+        /// </summary>
+        public static DateTime GetCurrentDateTime() {
+            DateTime currentTime = DateTime.UtcNow;
+            TimeZoneInfo localZone = TimeZoneInfo.Local;
+            DateTime convertedTime = TimeZoneInfo.ConvertTimeFromUtc(currentTime, localZone);
+            return convertedTime;
+        }
+
+        /// <summary>
+        /// Expects a UTC value and converts it to the device's local time zone.
+        /// </summary>
+        public static DateTime GetLocalizedDateTime(DateTime utcTime) {
+            TimeZoneInfo localZone = TimeZoneInfo.Local;
+            DateTime convertedTime = TimeZoneInfo.ConvertTimeFromUtc(utcTime, localZone);
+            return convertedTime;
+        }
+
+        /// <summary>
+        /// Example: a Java locale "en_US" becomes "en-us".
+        /// </summary>
+        public static string GetCurrentLocaleId()
+        {
+            var details = Locale.Default;
+            string fullLocale = details.ToString().Replace("_", "-");
+            return fullLocale.ToLower();
+        }
+    }
+}
