@@ -23,13 +23,15 @@ namespace TelteVio.Common
 	{
 		/// <summary>
 		/// Host only; the URLs below add their own schemes, so no scheme or trailing slash belongs
-		/// here.
+		/// here. The setting TELTEVIO_BACKEND_URL (scheme, host and port) replaces it when set.
 		/// </summary>
 		public const string BackendBaseUrl = "voice-backend.example";
 
-		public const string WebSocketUrl = "wss://" + BackendBaseUrl + "/Socket";
+		static readonly string BackendSetting = System.Environment.GetEnvironmentVariable("TELTEVIO_BACKEND_URL")?.TrimEnd('/');
 
-		public const string BackendHostUrl = "https://" + BackendBaseUrl;
+		public static readonly string WebSocketUrl = BackendSetting == null ? "wss://" + BackendBaseUrl + "/Socket" : "ws" + BackendSetting.Substring(4) + "/Socket";
+
+		public static readonly string BackendHostUrl = BackendSetting ?? "https://" + BackendBaseUrl;
 	}
 
 	public enum NetworkStatus
@@ -46,6 +48,7 @@ namespace TelteVio.Common
 		BadRequest,
 		AuthenticationRequired,
 		InsufficientFunds,
+		NoNumberFoundPurchase,
 		PurchaseInvalidToken,
 		PurchaseUnknownProduct,
 		RegistrationError,

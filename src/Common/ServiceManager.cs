@@ -19,48 +19,48 @@ namespace TelteVio.Common
     {
         #region " Fields "
 
-        private const string DefaultBackendHost = "https://api.calls-backend.example";
+        private static readonly string DefaultBackendHost = CommonDefs.BackendHostUrl;
 
         /// <summary>
         /// Token endpoint that takes a form-encoded password grant, not JSON. See
         /// PerformLoginRequest.
         /// </summary>
-        private const string RestEndpointLogin = DefaultBackendHost + "/Token";
-        private const string RestEndpointAccountRegister = DefaultBackendHost + "/api/Account/Register";
-        private const string RestEndpointAccountBalance = DefaultBackendHost + "/api/Account/Balance";
-        private const string RestEndpointAccountForgotPassword = DefaultBackendHost + "/api/Account/ForgotPassword";
-        private const string RestEndpointAccountChangePassword = DefaultBackendHost + "/api/Account/ChangePassword";
+        private static readonly string RestEndpointLogin = DefaultBackendHost + "/Token";
+        private static readonly string RestEndpointAccountRegister = DefaultBackendHost + "/api/Account/Register";
+        private static readonly string RestEndpointAccountBalance = DefaultBackendHost + "/api/Account/Balance";
+        private static readonly string RestEndpointAccountForgotPassword = DefaultBackendHost + "/api/Account/ForgotPassword";
+        private static readonly string RestEndpointAccountChangePassword = DefaultBackendHost + "/api/Account/ChangePassword";
         /// <summary>
         /// Every endpoint below except login, register and forgot-password is called with a bearer
         /// token taken from LoginManager.
         /// </summary>
-        private const string RestEndpointAccountClaimPurchase = DefaultBackendHost + "/api/Account/ClaimPurchase";
+        private static readonly string RestEndpointAccountClaimPurchase = DefaultBackendHost + "/api/Account/ClaimPurchase";
 
-        private const string RestEndpointPhoneTwilioToken = DefaultBackendHost + "/api/Phone/Token";
-        private const string RestEndpointPhoneSendMessage = DefaultBackendHost + "/api/Phone/SendMessage";
-        private const string RestEndpointPhoneCaller = DefaultBackendHost + "/api/Phone/Caller";
+        private static readonly string RestEndpointPhoneTwilioToken = DefaultBackendHost + "/api/Phone/Token";
+        private static readonly string RestEndpointPhoneSendMessage = DefaultBackendHost + "/api/Phone/SendMessage";
+        private static readonly string RestEndpointPhoneCaller = DefaultBackendHost + "/api/Phone/Caller";
 
-        private const string RestEndpointPhoneMissedCalls = DefaultBackendHost + "/api/Phone/MissedCalls";
-        private const string RestEndpointPhoneMarkMissedCalls = DefaultBackendHost + "/api/Phone/MissedCalls/MarkViewed";
-        private const string RestEndpointPhoneMissedMessages = DefaultBackendHost + "/api/Phone/MissedMessages";
-        private const string RestEndpointPhoneMarkMissedMessages = DefaultBackendHost + "/api/Phone/MissedMessages/MarkViewed";
+        private static readonly string RestEndpointPhoneMissedCalls = DefaultBackendHost + "/api/Phone/MissedCalls";
+        private static readonly string RestEndpointPhoneMarkMissedCalls = DefaultBackendHost + "/api/Phone/MissedCalls/MarkViewed";
+        private static readonly string RestEndpointPhoneMissedMessages = DefaultBackendHost + "/api/Phone/MissedMessages";
+        private static readonly string RestEndpointPhoneMarkMissedMessages = DefaultBackendHost + "/api/Phone/MissedMessages/MarkViewed";
 
-        private const string RestEndpointPhoneNumbersAvailableCountries = DefaultBackendHost + "/api/PhoneNumbers/Country";
-        private const string RestEndpointPhoneNumbersAvailablePhoneNumbers = DefaultBackendHost + "/api/PhoneNumbers/Search";
+        private static readonly string RestEndpointPhoneNumbersAvailableCountries = DefaultBackendHost + "/api/PhoneNumbers/Country";
+        private static readonly string RestEndpointPhoneNumbersAvailablePhoneNumbers = DefaultBackendHost + "/api/PhoneNumbers/Search";
         /// <summary>
         /// Keep the trailing slash, because the upper-cased country code is appended directly. For
         /// example, "us" becomes ".../Country/US".
         /// </summary>
-        private const string RestEndpointPhoneNumbersAvailableNumbersAndRegionsForCountry = DefaultBackendHost + "/api/PhoneNumbers/Country/";
+        private static readonly string RestEndpointPhoneNumbersAvailableNumbersAndRegionsForCountry = DefaultBackendHost + "/api/PhoneNumbers/Country/";
         /// <summary>
         /// Filled by String.Format with the upper-cased country and area code. For example, ("us",
         /// "212") gives ".../Country/US/Area/212".
         /// </summary>
-        private const string RestEndpointPhoneNumbersAvailableNumbersListForRegion = DefaultBackendHost + "/api/PhoneNumbers/Country/{0}/Area/{1}";
-        private const string RestEndpointPhoneNumbersList = DefaultBackendHost + "/api/PhoneNumbers";
-        private const string RestEndpointPhoneNumbersBuyPhoneNumber = DefaultBackendHost + "/api/PhoneNumbers/Buy";
-        private const string RestEndpointPhoneNumbersReleasePhoneNumber = DefaultBackendHost + "/api/PhoneNumbers/Release";
-        private const string RestEndpointPhoneNumbersUpdatePhoneNumber = DefaultBackendHost + "/api/PhoneNumbers/Update";
+        private static readonly string RestEndpointPhoneNumbersAvailableNumbersListForRegion = DefaultBackendHost + "/api/PhoneNumbers/Country/{0}/Area/{1}";
+        private static readonly string RestEndpointPhoneNumbersList = DefaultBackendHost + "/api/PhoneNumbers";
+        private static readonly string RestEndpointPhoneNumbersBuyPhoneNumber = DefaultBackendHost + "/api/PhoneNumbers/Buy";
+        private static readonly string RestEndpointPhoneNumbersReleasePhoneNumber = DefaultBackendHost + "/api/PhoneNumbers/Release";
+        private static readonly string RestEndpointPhoneNumbersUpdatePhoneNumber = DefaultBackendHost + "/api/PhoneNumbers/Update";
 
         /// <summary>
         /// Response keys are case-sensitive JObject lookups. A key missing from a success body
@@ -843,6 +843,9 @@ namespace TelteVio.Common
                     break;
                 case "INSUFFICIENT_FUNDS":
                     errorType = ServiceRequestErrorType.InsufficientFunds;
+                    break;
+                case "NO_NUMBER_FOUND":
+                    errorType = ServiceRequestErrorType.NoNumberFoundPurchase;
                     break;
                 default:
                     errorType = ServiceRequestErrorType.General;

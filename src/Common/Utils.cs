@@ -55,6 +55,36 @@ namespace TelteVio.Common {
         }
 
         /// <summary>
+        /// Short date of a list row: the time for today, else the day.
+        /// </summary>
+        public static string DateFormat(DateTime date) {
+            if (date.Date == GetCurrentDateTime().Date)
+                return date.ToString("HH:mm");
+            return date.ToString("dd/MM/yyyy");
+        }
+
+        /// <summary>
+        /// Day header of a conversation, for example "Today" or "Monday, 14 December 2026".
+        /// </summary>
+        public static string MessageDateFormat(DateTime date) {
+            DateTime today = GetCurrentDateTime().Date;
+            if (date.Date == today)
+                return "Today";
+            if (date.Date == today.AddDays(-1))
+                return "Yesterday";
+            return date.ToString("dddd, d MMMM yyyy");
+        }
+
+        /// <summary>
+        /// Expiry text of a line. A line counts as expired once ValidTo is not in the future, as
+        /// in CheckIsNumberExpired.
+        /// </summary>
+        public static string FormatExpiresLine(DateTime validTo, out bool isExpired) {
+            isExpired = validTo <= DateTime.Now;
+            return (isExpired ? "Expired on " : "Expires on ") + validTo.ToString("dd/MM/yyyy");
+        }
+
+        /// <summary>
         /// Example: a Java locale "en_US" becomes "en-us".
         /// </summary>
         public static string GetCurrentLocaleId()

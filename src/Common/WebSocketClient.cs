@@ -59,7 +59,7 @@ namespace TelteVio.Common
 			{
 				Uninitialise();
 			}
-			_websocket = new WebSocket("wss://voice-api.example/Socket", "", null, headers, "", "", WebSocketVersion.Rfc6455);
+			_websocket = new WebSocket(CommonDefs.WebSocketUrl, "", null, headers, "", "", WebSocketVersion.Rfc6455);
 
 			_websocket.Opened += new EventHandler(OpenedHandler);
 			_websocket.Error += new EventHandler<SuperSocket.ClientEngine.ErrorEventArgs>(ErrorHandler);
