@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text.Json;
 
 namespace Xamarin.Auth
@@ -17,7 +16,7 @@ namespace Xamarin.Auth
     public class AccountStore
     {
         static readonly string FilePath = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.Personal), "accountstore.json");
+            Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create), "accountstore.json");
 
         public static AccountStore Create(Android.Content.Context context) => new AccountStore();
 
@@ -53,7 +52,6 @@ namespace Xamarin.Auth
 
         static void Store(Dictionary<string, List<Account>> all)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
             File.WriteAllText(FilePath, JsonSerializer.Serialize(all));
         }
     }
