@@ -9,14 +9,12 @@ using Xunit;
 namespace TelteVio.Tests {
     static class TestProcess {
         // One app data folder for the whole test process (SpecialFolder.Personal: $HOME/Documents on Linux, "" while
-        // missing), and a loopback backend unless one is given; set before any test touches the singletons or CommonDefs.
+        // missing), set before any test touches the singletons.
         [ModuleInitializer]
         internal static void Init() {
             var home = Directory.CreateTempSubdirectory("teltevio-tests-").FullName;
             Environment.SetEnvironmentVariable("HOME", home);
             Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
-            if (Environment.GetEnvironmentVariable("TELTEVIO_BACKEND_URL") == null)
-                Environment.SetEnvironmentVariable("TELTEVIO_BACKEND_URL", "http://127.0.0.1:5080");
             AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(home, true);
         }
     }
