@@ -208,6 +208,21 @@ namespace TelteVio.Droid
         }
 
         /// <summary>
+        /// Звонит с указанной линии на указанный номер.
+        /// </summary>
+        /// <param name="fromNumber">Линия, с которой идёт звонок.</param>
+        /// <param name="toNumber">Номер для соединения.</param>
+        public override void PerformCall(string fromNumber, string toNumber)
+        {
+            // CallToNumber calls from the active number, so the line is made active first; an
+            // empty line keeps the active one.
+            if (!string.IsNullOrEmpty(fromNumber))
+                SetActiveNumber(fromNumber);
+
+            CallToNumber(toNumber);
+        }
+
+        /// <summary>
         /// Отклоняет соединение.
         /// </summary>
         public override void TwilioDisconnect()

@@ -441,13 +441,13 @@ namespace TelteVio.Droid
 
 		/// <summary>
 		/// Looks up the flag by reflection on a field named "flag_" plus the code, for example
-		/// "flag_us"; the case of isoCountry must match the field name.
+		/// "flag_us"; isoCountry is lower-cased to match the field name.
 		/// </summary>
 		public int CountryFlagIconId(string isoCountry)
 		{
 			int id = 0;
 
-			string propertyName = "flag_" + isoCountry;
+			string propertyName = "flag_" + isoCountry.ToLowerInvariant();
 
 			// propertyName always starts with "flag_", so this check never fails.
 			if (!string.IsNullOrEmpty (propertyName))

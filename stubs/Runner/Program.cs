@@ -10,11 +10,11 @@ using Android.Views;
 
 static class Program
 {
-    const string Help = "commands: screen | tap <id> | longtap <id> | type <id> <text> | row <listId> <n> | dialog <button|positive|negative|neutral> | "
-        + "back | home | menu <id|title> | start <Activity> [key=value…] | launch | network none|wifi|mobile | contacts <file> | pick <n> | idle [seconds] | quit";
+    const string Help = "commands: screen | tap <id> | longtap <id> | type <id> <text> | row <listId> <n> | dialog <button text|positive|negative> | "
+        + "back | home | start <Activity> [key=value…] | launch | network none|wifi|mobile | contacts <file> | pick <n> | idle [seconds] | quit";
 
     static TimeSpan _idleTimeout = TimeSpan.FromSeconds(15);
-    static int _crashesSeen;
+    static int _crashesSeen, _intentsSeen;
 
     static int Main(string[] args)
     {
@@ -38,7 +38,8 @@ static class Program
         return 0;
     }
 
-    /// <summary>Waits for the UI thread to be idle, then prints the answer, new toasts and new crashes.</summary>
+    /// <summary>Waits for the UI thread to be idle, then prints the answer, new toasts, crashes and intents sent to other apps;
+    /// a line "." ends every answer.</summary>
     static void Settle(string answer)
     {
         bool idle = Device.WaitIdle(_idleTimeout);
@@ -49,6 +50,12 @@ static class Program
         var crashes = Device.Crashes;
         foreach (var c in crashes.Skip(_crashesSeen)) sb.Append("crash: ").Append(c.GetType().Name).Append(": ").Append(c.Message).Append('\n');
         _crashesSeen = crashes.Count;
+        var intents = Device.ExternalIntents;
+        foreach (var i in intents.Skip(_intentsSeen))
+            sb.Append(i.Action == Android.Content.Intent.ActionSend
+                ? "mail app: to " + string.Join(", ", i.GetStringArrayExtra(Android.Content.Intent.ExtraEmail) ?? new string[0])
+                : "other app: " + i).Append('\n');
+        _intentsSeen = intents.Count;
         Console.Write(sb.Append(".\n").ToString());
         Console.Out.Flush();
     }
@@ -70,7 +77,6 @@ static class Program
             case "home":
                 if (Device.ActionBar?.IsHomeAsUp != true) return "error: no Up button in the toolbar";
                 Device.Home(); return "ok";
-            case "menu": return Ok(Device.Menu(Unquote(Rest(1))), "no such menu item");
             case "start":
                 Device.StartActivity(Arg(1), words.Skip(2).Select(w => w.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? Unquote(p[1]) : ""));
                 return "ok";
@@ -90,14 +96,12 @@ static class Program
 
     static string Unquote(string s) => s.Length >= 2 && s[0] == '"' && s[^1] == '"' ? s.Substring(1, s.Length - 2) : s;
 
-    /// <summary>Finds a shown view by id name where a finger can reach it (an open dialog takes every touch) and acts on it.</summary>
+    /// <summary>Finds a shown view by id name and acts on it (an open dialog takes every touch).</summary>
     static string Do(string idName, Func<View, bool> act) => Device.RunOnUiThread(() =>
     {
-        var dialog = Device.Dialog;
-        var root = dialog != null ? dialog.View : Device.ContentView;
-        if (dialog != null && root == null) return "error: a dialog is open";
-        var view = root?.FindShown(idName);
-        if (view == null) return "error: no shown view #" + idName + (dialog != null ? " in the open dialog" : "");
+        if (Device.Dialog != null) return "error: a dialog is open";
+        var view = Device.ContentView?.FindShown(idName);
+        if (view == null) return "error: no shown view #" + idName;
         return act(view) ? "ok" : "error: #" + idName + " did not take it (disabled or not clickable)";
     });
 
@@ -108,12 +112,7 @@ static class Program
         var stack = Device.BackStack.Select(a => a.GetType().Name);
         sb.Append("activity: ").Append(activity == null ? "(home screen)" : activity.GetType().Name)
           .Append("  [stack: ").Append(string.Join(" > ", stack)).Append("]\n");
-        var bar = Device.ActionBar;
-        if (bar != null && bar.IsShowing)
-        {
-            if (bar.IsTitleShown && !string.IsNullOrEmpty(bar.Title)) sb.Append("title: ").Append(bar.Title).Append('\n');
-            if (bar.IsHomeAsUp) sb.Append("up: shown\n");
-        }
+        if (Device.ActionBar?.IsHomeAsUp == true) sb.Append("up: shown\n");
         if (Device.ContentView is View content) sb.Append(content.DescribeTree());
         if (Device.Dialog is DialogInfo d)
         {
@@ -122,7 +121,6 @@ static class Program
             if (!string.IsNullOrEmpty(d.Message)) sb.Append(" message=\"").Append(d.Message.Replace("\n", "\\n")).Append('"');
             foreach (var b in d.Buttons) sb.Append(" [").Append(b).Append(']');
             sb.Append('\n');
-            if (d.View != null) sb.Append(d.View.DescribeTree());
         }
         if (Device.PickerOpen)
         {
@@ -130,7 +128,6 @@ static class Program
             var rows = Device.PickerRows;
             for (int i = 0; i < rows.Count; i++) sb.Append("  row ").Append(i).Append(": ").Append(rows[i]).Append('\n');
         }
-        foreach (var m in Device.SentMail) sb.Append("mail app got: ").Append(string.Join(", ", m.GetStringArrayExtra(Android.Content.Intent.ExtraEmail) ?? new string[0])).Append('\n');
         return sb.ToString();
     });
 }

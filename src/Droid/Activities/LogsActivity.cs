@@ -851,10 +851,9 @@ namespace TelteVio.Droid.Activities
                         TableLayout parent = (TableLayout)v.Parent;
                         if (null != parent)
                         {
-                            // pos is the row's index in the displayed grouped list, but it is used
-                            // to index the ungrouped GetCallsForNumber list.
+                            // pos is the row's index in the displayed grouped list.
                             int pos = parent.IndexOfChild(v);
-                            var allCalls = SettingsManager.Instance.GetCallsForNumber(_number);
+                            var allCalls = SettingsManager.Instance.GetCallsForNumberGrouped(_number);
 
                             if (null != allCalls)
                             {
@@ -864,7 +863,8 @@ namespace TelteVio.Droid.Activities
                                 {
                                     string otherNumber = allCalls[pos].OtherNumber;
 
-                                    ShowOutgoingCallActivity(otherNumber);
+                                    if (AppCore.Instance.CallToNumber(otherNumber))
+                                        ShowOutgoingCallActivity(otherNumber);
                                     return;
                                 }
                             }

@@ -426,7 +426,7 @@ namespace TelteVio.Droid.Activities
             FillDialTextButton(_keypadButton6, Resource.String.key_six, Resource.String.key_six_content);
             FillDialTextButton(_keypadButton7, Resource.String.key_seven, Resource.String.key_seven_content);
             FillDialTextButton(_keypadButton8, Resource.String.key_eight, Resource.String.key_eght_content);
-            FillDialTextButton(_keypadButton9, Resource.String.key_nine, Resource.String.key_eght_content);
+            FillDialTextButton(_keypadButton9, Resource.String.key_nine, Resource.String.key_nine_content);
             FillDialTextButton(_keypadButtonStar, Resource.String.key_star, Resource.String.key_star_content);
             FillDialTextButton(_keypadButton0, Resource.String.key_zero, Resource.String.key_plus);
             FillDialTextButton(_keypadButtonPound, Resource.String.key_pound, Resource.String.key_star_content);

@@ -216,8 +216,7 @@ namespace TelteVio.Droid.Fragments
 			FillDialTextButton(_dialpadButton6, Resource.String.symbol6, Resource.String.letters6);
 			FillDialTextButton(_dialpadButton7, Resource.String.symbol7, Resource.String.letters7);
 			FillDialTextButton(_dialpadButton8, Resource.String.symbol8, Resource.String.letters8);
-			// Button 9 reuses letters8 instead of its own letters string.
-			FillDialTextButton(_dialpadButton9, Resource.String.symbol9, Resource.String.letters8);
+			FillDialTextButton(_dialpadButton9, Resource.String.symbol9, Resource.String.letters9);
 			FillDialTextButton(_dialpadButtonStar, Resource.String.symbolStar, Resource.String.lettersEmpty);
 			FillDialTextButton(_dialpadButton0, Resource.String.symbol0, Resource.String.lettersPlus);
 			FillDialTextButton(_dialpadButtonPound, Resource.String.symbolPound, Resource.String.lettersEmpty);

@@ -12,27 +12,20 @@ namespace Android.App
         internal enum LifeState { Initialized, Created, Started, Resumed, Paused, Stopped, Destroyed }
 
         internal LifeState State;
+        internal bool IsFinishing;
         internal Activity Caller;
         internal int RequestCode = -1;
         internal Result ResultCode = Result.Canceled;
         internal Intent ResultData;
         internal readonly List<(int request, Result result, Intent data)> PendingResults = new List<(int, Result, Intent)>();
 
-        public Activity() { }
-        public Activity(IntPtr javaReference, JniHandleOwnership transfer) { }
-
         public Intent Intent { get; set; }
-        public void SetIntent(Intent newIntent) => Intent = newIntent;
-        public Application Application => Android.Host.Device.Application;
         public Android.Views.Window Window { get; } = new Android.Views.Window();
-        public string Title { get; set; }
-        public bool IsFinishing { get; internal set; }
-        public bool IsDestroyed => State == LifeState.Destroyed;
 
         protected virtual void OnCreate(Bundle savedInstanceState) => ActivityThread.Callbacks(c => c.OnActivityCreated(this, savedInstanceState));
+        /// <summary>Called only for persistable activities on Android, so never here; the default forwards to OnCreate(Bundle).</summary>
         public virtual void OnCreate(Bundle savedInstanceState, PersistableBundle persistentState) => OnCreate(savedInstanceState);
         protected virtual void OnStart() => ActivityThread.Callbacks(c => c.OnActivityStarted(this));
-        protected virtual void OnRestart() { }
         protected virtual void OnResume() => ActivityThread.Callbacks(c => c.OnActivityResumed(this));
         protected virtual void OnPause() => ActivityThread.Callbacks(c => c.OnActivityPaused(this));
         protected virtual void OnStop() => ActivityThread.Callbacks(c => c.OnActivityStopped(this));
@@ -41,29 +34,24 @@ namespace Android.App
         protected virtual void OnNewIntent(Intent intent) { }
         protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
         public virtual void OnBackPressed() => Finish();
-        public virtual bool OnCreateOptionsMenu(Android.Views.IMenu menu) => true;
         public virtual bool OnOptionsItemSelected(Android.Views.IMenuItem item) => false;
 
         public override void StartActivity(Intent intent) => ActivityThread.Start(this, intent, -1);
-        public void StartActivity(Type type) => StartActivity(new Intent(this, type));
         public virtual void StartActivityForResult(Intent intent, int requestCode) => ActivityThread.Start(this, intent, requestCode);
-        public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
-        public void SetResult([GeneratedEnum] Result resultCode) => SetResult(resultCode, null);
         public void SetResult([GeneratedEnum] Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
         public virtual void Finish() => ActivityThread.Finish(this);
         public virtual void FinishAffinity() => ActivityThread.FinishAffinity(this);
         public bool MoveTaskToBack(bool nonRoot) => ActivityThread.MoveTaskToBack();
+
         public void RunOnUiThread(Action action)
         {
             if (Looper.MainLooper.IsCurrentThread) action();
             else new Handler(Looper.MainLooper).Post(action);
         }
-        public void RunOnUiThread(Java.Lang.IRunnable action) => RunOnUiThread(action.Run);
 
         // Called by ActivityThread; fragment hosts (FragmentActivity) add their fragments' steps.
         internal virtual void PerformCreate() { State = LifeState.Created; OnCreate(null); }
         internal virtual void PerformStart() { OnStart(); State = LifeState.Started; }
-        internal virtual void PerformRestart() => OnRestart();
         internal virtual void PerformResume() { OnResume(); State = LifeState.Resumed; }
         internal virtual void PerformPause() { OnPause(); State = LifeState.Paused; }
         internal virtual void PerformStop() { OnStop(); State = LifeState.Stopped; }

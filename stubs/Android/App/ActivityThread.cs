@@ -49,7 +49,7 @@ namespace Android.App
         /// <summary>The launcher icon: brings the task to the front, or starts the MainLauncher activity when the task is empty.</summary>
         internal static void Launch(Type mainLauncher)
         {
-            if (Top == null) { InBackground = false; DoStart(null, new Intent(Application.Context, mainLauncher).SetAction(Intent.ActionMain), -1); }
+            if (Top == null) { InBackground = false; DoStart(null, new Intent(Application.Context, mainLauncher), -1); }
             else if (InBackground) { InBackground = false; Show(Top); }
         }
 
@@ -65,7 +65,7 @@ namespace Android.App
 
         internal static void Show(Activity a)
         {
-            if (a.State == Activity.LifeState.Stopped) { a.PerformRestart(); a.PerformStart(); }
+            if (a.State == Activity.LifeState.Stopped) a.PerformStart();
             foreach (var r in a.PendingResults.ToArray()) a.PerformActivityResult(r.request, r.result, r.data);
             a.PendingResults.Clear();
             if (a.State != Activity.LifeState.Resumed && !a.IsFinishing) a.PerformResume();
@@ -88,7 +88,6 @@ namespace Android.App
             }
             var a = (Activity)Activator.CreateInstance(type);
             a.Intent = intent;
-            a.Title = attr?.Label;
             if (requestCode >= 0) { a.Caller = caller; a.RequestCode = requestCode; }
             if (top != null && top.State == Activity.LifeState.Resumed) top.PerformPause();
             Stack.Add(a);
@@ -123,9 +122,13 @@ namespace Android.App
             {
                 Stack.Remove(a);
                 a.IsFinishing = true;
-                if (a.State == Activity.LifeState.Resumed) a.PerformPause();
-                if (a.State != Activity.LifeState.Stopped) a.PerformStop();
-                a.PerformDestroy();
+                try
+                {
+                    if (a.State == Activity.LifeState.Resumed) a.PerformPause();
+                    if (a.State != Activity.LifeState.Stopped) a.PerformStop();
+                    a.PerformDestroy();
+                }
+                catch (Exception e) { Android.Host.Device.WriteLog("E/AndroidRuntime: while ending " + a.GetType().Name + ": " + e); }
             }
             LifecycleCallbacks.Clear();
             InBackground = false;

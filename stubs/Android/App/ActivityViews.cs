@@ -1,4 +1,4 @@
-// Stand-in for the view side of Android.App.Activity: its content view (inflated by the views' LayoutInflater), lookups, inflaters.
+// Stand-in for the view side of Android.App.Activity: its content view (inflated by the views' LayoutInflater) and lookups.
 using Android.Views;
 
 namespace Android.App
@@ -10,12 +10,8 @@ namespace Android.App
         /// <summary>The activity's content view (what SetContentView set), or null.</summary>
         internal View ContentView => _content;
 
-        public virtual void SetContentView(int layoutResID) => SetContentView(LayoutInflater.Inflate(layoutResID, null));
-        public virtual void SetContentView(View view) => _content = view;
-        public View FindViewById(int id) => _content?.FindViewById(id);
+        public void SetContentView(int layoutResID) => _content = LayoutInflater.From(this).Inflate(layoutResID, null);
         public T FindViewById<T>(int id) where T : View => _content?.FindViewById<T>(id);
-        public LayoutInflater LayoutInflater => LayoutInflater.From(this);
-        public virtual MenuInflater MenuInflater => new MenuInflater(this);
-        public virtual void InvalidateOptionsMenu() { }
+        public View FindViewById(int id) => _content?.FindViewById(id);
     }
 }

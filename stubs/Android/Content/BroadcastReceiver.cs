@@ -11,8 +11,6 @@ namespace Android.Content
     public class IntentFilter : Java.Lang.Object
     {
         internal readonly List<string> Actions = new List<string>();
-        public IntentFilter() { }
         public IntentFilter(string action) { Actions.Add(action); }
-        public void AddAction(string action) => Actions.Add(action);
     }
 }

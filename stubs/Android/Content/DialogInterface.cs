@@ -3,17 +3,12 @@ using System;
 
 namespace Android.Content
 {
-    public interface IDialogInterface : Android.Runtime.IJavaObject
-    {
-        void Cancel();
-        void Dismiss();
-    }
+    public interface IDialogInterface : Android.Runtime.IJavaObject { }
 
-    public static class DialogInterface
+    static class DialogInterface
     {
         public const int ButtonPositive = -1;
         public const int ButtonNegative = -2;
-        public const int ButtonNeutral = -3;
     }
 
     public class DialogClickEventArgs : EventArgs

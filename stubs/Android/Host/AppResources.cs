@@ -31,8 +31,6 @@ namespace Android.Host
         /// <summary>Folder holding Resources/ and Assets/.</summary>
         public static string Root => App != null && App.Location.Length > 0 ? Path.GetDirectoryName(App.Location) : AppContext.BaseDirectory;
 
-        public static string PackageName => App?.GetName().Name.ToLowerInvariant() ?? "android";
-
         static ResourceDesignerAttribute Designer(Assembly a) =>
             a.IsDynamic ? null : a.GetCustomAttributes<ResourceDesignerAttribute>().FirstOrDefault(d => d.IsApplication);
 
@@ -142,9 +140,6 @@ namespace Android.Host
             if (value.StartsWith("@color/")) return "#" + Color(value.Substring(7)).ToString("x8");
             return value;
         }
-
-        /// <summary>Full path of a file of the app's Assets folder, from its name or "file:///android_asset/name".</summary>
-        public static string AssetPath(string name) => Path.Combine(Root, "Assets", name.Replace("file:///android_asset/", ""));
 
         /// <summary>Full path of an XML resource file, e.g. Xml("layout", "activity_login").</summary>
         public static string Xml(string type, string name) => Path.Combine(Root, "Resources", type, name + ".xml");

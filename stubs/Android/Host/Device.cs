@@ -1,5 +1,5 @@
 // Stand-in for the phone itself: the state of the stand-in device and the API the runner and UI tests drive it with
-// (start the app, run on and wait for the UI thread, back/home/menu, dialogs, toasts, mail, network, contacts, picker).
+// (start the app, run on and wait for the UI thread, back/home, dialogs, toasts, mail, network, contacts, picker).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,9 +22,8 @@ namespace Android.Host
         public Dialog Dialog { get; }
         public string Title => Dialog.TitleText;
         public string Message => Dialog.MessageText;
-        /// <summary>Button texts in screen order: negative, neutral, positive.</summary>
-        public IReadOnlyList<string> Buttons => Dialog.Buttons.OrderBy(b => b.which == DialogInterface.ButtonPositive ? 2 : b.which == DialogInterface.ButtonNeutral ? 1 : 0).Select(b => b.text).ToList();
-        public View View => Dialog.ContentView;
+        /// <summary>Button texts in screen order: negative, positive.</summary>
+        public IReadOnlyList<string> Buttons => Dialog.Buttons.OrderBy(b => b.which == DialogInterface.ButtonPositive).Select(b => b.text).ToList();
         public bool IsProgress => Dialog is ProgressDialog;
     }
 
@@ -64,6 +63,8 @@ namespace Android.Host
             var types = app.GetTypes();
             _mainLauncher = types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
                 ?? throw new InvalidOperationException("No [Activity(MainLauncher = true)] in " + app.GetName().Name);
+            // The app's data folder exists on a phone before the app runs (SettingsManager puts its database there).
+            Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
             var appType = types.FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null && typeof(Application).IsAssignableFrom(t));
             RunOnUiThread(() =>
             {
@@ -117,8 +118,8 @@ namespace Android.Host
             return result;
         }
 
-        /// <summary>Waits until the UI thread is idle: nothing running, no posted work due (later delayed posts don't count),
-        /// no async-void operation outstanding, no HTTP request in flight, for a quiet period. False on timeout.</summary>
+        /// <summary>Waits until the UI thread is idle: nothing running or queued, no async-void operation outstanding,
+        /// no HTTP request in flight, for a quiet period. False on timeout.</summary>
         public static bool WaitIdle(TimeSpan timeout, int quietMillis = 100)
         {
             var looper = Looper.MainLooper;
@@ -156,7 +157,7 @@ namespace Android.Host
         /// <summary>True while the task is moved to the back (MoveTaskToBack).</summary>
         public static bool InBackground => RunOnUiThread(() => ActivityThread.InBackground);
 
-        /// <summary>The Back key: closes the picker or a cancelable dialog, else the activity's OnBackPressed.</summary>
+        /// <summary>The Back key: closes the picker, else the open dialog's OnBackPressed, else the activity's.</summary>
         public static void Back() => RunOnUiThread(() =>
         {
             if (_picker != null) { ClosePicker(Result.Canceled, null); return; }
@@ -167,30 +168,6 @@ namespace Android.Host
 
         /// <summary>The toolbar's Up/Home item: OnOptionsItemSelected with id Android.Resource.Id.Home.</summary>
         public static bool Home() => RunOnUiThread(() => CurrentActivityNow?.OnOptionsItemSelected(new HostMenuItem(Android.Resource.Id.Home)) ?? false);
-
-        /// <summary>The current activity's options menu (OnCreateOptionsMenu on a fresh menu).</summary>
-        public static IMenu OptionsMenu() => RunOnUiThread(() =>
-        {
-            var menu = new HostMenu();
-            CurrentActivityNow?.OnCreateOptionsMenu(menu);
-            return (IMenu)menu;
-        });
-
-        /// <summary>Selects an options menu item by id name or title.</summary>
-        public static bool Menu(string idNameOrTitle) => RunOnUiThread(() =>
-        {
-            var a = CurrentActivityNow;
-            if (a == null) return false;
-            var menu = OptionsMenu();
-            int id = AppResources.IdOf("id", idNameOrTitle);
-            for (int i = 0; i < menu.Size(); i++)
-            {
-                var item = menu.GetItem(i);
-                if ((id != 0 && item.ItemId == id) || item.TitleFormatted?.ToString() == idNameOrTitle)
-                    return a.OnOptionsItemSelected(item);
-            }
-            return false;
-        });
 
         /// <summary>Starts an activity of the app by class name (full or simple) with string extras, as `am start` does.</summary>
         public static void StartActivity(string className, IDictionary<string, string> extras = null) => RunOnUiThread(() =>
@@ -215,19 +192,18 @@ namespace Android.Host
         /// <summary>The dialog on top of the current activity (shown, not hidden), or null.</summary>
         public static DialogInfo Dialog => RunOnUiThread(() => TopDialog() is Dialog d ? new DialogInfo(d) : null);
 
-        /// <summary>Presses a button of the top dialog: its text, or "positive", "negative", "neutral". False if none matches.</summary>
+        /// <summary>Presses a button of the top dialog: its text, or "positive" / "negative". False if none matches.</summary>
         public static bool PressDialogButton(string button) => RunOnUiThread(() =>
         {
             var d = TopDialog();
             if (d == null) return false;
-            int which = button switch
+            int which = button.ToLowerInvariant() switch
             {
                 "positive" => DialogInterface.ButtonPositive,
                 "negative" => DialogInterface.ButtonNegative,
-                "neutral" => DialogInterface.ButtonNeutral,
                 _ => d.Buttons.FirstOrDefault(b => b.text == button).which,
             };
-            if (which == 0) return false;
+            if (!d.Buttons.Any(b => b.which == which)) return false;
             d.Press(which);
             return true;
         });
@@ -289,14 +265,13 @@ namespace Android.Host
         {
             ContentResolver.Contacts = new List<ContentResolver.Contact>();
             ContentResolver.Phones = new List<ContentResolver.Phone>();
-            long contactId = 0, phoneId = 0;
             foreach (var line in File.ReadAllLines(path).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
             {
                 int colon = line.LastIndexOf(':');
-                var c = new ContentResolver.Contact { Id = ++contactId, Name = line.Substring(0, Math.Max(colon, 0)).Trim() };
+                var c = new ContentResolver.Contact { Id = ContentResolver.Contacts.Count + 1, Name = line.Substring(0, Math.Max(colon, 0)).Trim() };
                 ContentResolver.Contacts.Add(c);
                 foreach (var n in line.Substring(colon + 1).Split(',').Select(n => n.Trim()).Where(n => n.Length > 0))
-                    ContentResolver.Phones.Add(new ContentResolver.Phone { Id = ++phoneId + 1000, ContactId = c.Id, Number = n });
+                    ContentResolver.Phones.Add(new ContentResolver.Phone { Id = ContentResolver.Phones.Count + 1001, ContactId = c.Id, Number = n });
             }
         });
 
@@ -325,7 +300,6 @@ namespace Android.Host
         };
 
         internal static void RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) { lock (_receivers) _receivers.Add((receiver, filter)); }
-        internal static void UnregisterReceiver(BroadcastReceiver receiver) { lock (_receivers) _receivers.RemoveAll(r => r.receiver == receiver); }
 
         internal static void SendBroadcast(Intent intent) => new Handler(Looper.MainLooper).Post(() =>
         {

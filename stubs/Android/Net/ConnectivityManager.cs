@@ -21,9 +21,6 @@ namespace Android.Net
     {
         internal NetworkInfo(ConnectivityType type) { Type = type; }
         public ConnectivityType Type { get; }
-        public string TypeName => Type == ConnectivityType.Wifi ? "WIFI" : "MOBILE";
         public bool IsConnected => true;
-        public bool IsConnectedOrConnecting => true;
-        public bool IsAvailable => true;
     }
 }

@@ -1,8 +1,7 @@
 // Stand-in for Android's main thread: Looper (one UI thread with a message queue), Handler, and the SynchronizationContext
-// that makes async code started on the UI thread resume there. Also tracks outstanding async-void operations for idle detection.
+// that makes async code started on the UI thread resume there. Also counts outstanding async-void operations for idle detection.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Threading;
 
 namespace Android.OS
@@ -12,10 +11,7 @@ namespace Android.OS
         static Looper _main;
         static readonly object MainGate = new object();
 
-        readonly SortedSet<(long due, long seq, Action action)> _queue = new SortedSet<(long, long, Action)>(
-            Comparer<(long due, long seq, Action action)>.Create((a, b) => a.due != b.due ? a.due.CompareTo(b.due) : a.seq.CompareTo(b.seq)));
-        readonly Stopwatch _clock = Stopwatch.StartNew();
-        long _seq;
+        readonly Queue<Action> _queue = new Queue<Action>();
         bool _running;
         internal int Operations;
         internal Thread Thread { get; }
@@ -31,33 +27,21 @@ namespace Android.OS
         }
 
         public static Looper MainLooper { get { lock (MainGate) return _main ??= new Looper(); } }
-        public static Looper MyLooper() => _main != null && Thread.CurrentThread == _main.Thread ? _main : null;
-        public bool IsCurrentThread => Thread.CurrentThread == Thread;
+        internal bool IsCurrentThread => Thread.CurrentThread == Thread;
 
-        internal long Now => _clock.ElapsedMilliseconds;
-
-        internal void Enqueue(Action action, long delayMillis = 0)
+        internal void Enqueue(Action action)
         {
             lock (_queue)
             {
-                _queue.Add((Now + Math.Max(0, delayMillis), ++_seq, action));
+                _queue.Enqueue(action);
                 Monitor.PulseAll(_queue);
             }
         }
 
-        internal void Remove(Action action)
-        {
-            lock (_queue) _queue.RemoveWhere(e => e.action == action);
-        }
-
-        /// <summary>True when nothing runs on the UI thread, no posted work is due and no async-void operation is outstanding.</summary>
+        /// <summary>True when nothing runs on the UI thread, nothing is queued and no async-void operation is outstanding.</summary>
         internal bool IsIdle
         {
-            get
-            {
-                lock (_queue)
-                    return !_running && Volatile.Read(ref Operations) == 0 && (_queue.Count == 0 || _queue.Min.due > Now);
-            }
+            get { lock (_queue) return !_running && _queue.Count == 0 && Volatile.Read(ref Operations) == 0; }
         }
 
         void Loop()
@@ -69,25 +53,14 @@ namespace Android.OS
                 lock (_queue)
                 {
                     _running = false;
-                    while (true)
-                    {
-                        if (_queue.Count > 0)
-                        {
-                            long wait = _queue.Min.due - Now;
-                            if (wait <= 0) break;
-                            Monitor.Wait(_queue, (int)Math.Min(wait, int.MaxValue));
-                        }
-                        else Monitor.Wait(_queue);
-                    }
-                    var first = _queue.Min;
-                    _queue.Remove(first);
-                    action = first.action;
+                    while (_queue.Count == 0) Monitor.Wait(_queue);
+                    action = _queue.Dequeue();
                     _running = true;
                 }
                 try { action(); }
                 catch (System.Exception e)
                 {
-                    Android.Util.Log.Error("AndroidRuntime", "FATAL EXCEPTION: main\n" + e);
+                    Android.Host.Device.WriteLog("E/AndroidRuntime: FATAL EXCEPTION: main\n" + e);
                     Crashed?.Invoke(e);
                 }
             }
@@ -116,13 +89,7 @@ namespace Android.OS
     public class Handler : Java.Lang.Object
     {
         readonly Looper _looper;
-        public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper) { }
         public Handler(Looper looper) { _looper = looper; }
-        public Looper Looper => _looper;
         public bool Post(Action action) { _looper.Enqueue(action); return true; }
-        public bool Post(Java.Lang.IRunnable r) => Post(r.Run);
-        public bool PostDelayed(Action action, long delayMillis) { _looper.Enqueue(action, delayMillis); return true; }
-        public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) => PostDelayed(r.Run, delayMillis);
-        public void RemoveCallbacks(Action action) => _looper.Remove(action);
     }
 }

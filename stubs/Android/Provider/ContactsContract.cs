@@ -3,20 +3,14 @@ namespace Android.Provider
 {
     public static class ContactsContract
     {
-        public const string Authority = "com.android.contacts";
-
         public static class Contacts
         {
             public static readonly Android.Net.Uri ContentUri = Android.Net.Uri.Parse("content://com.android.contacts/contacts");
 
             public static class InterfaceConsts
             {
-                public const string Id = "_id";
                 public const string DisplayName = "display_name";
-                public const string HasPhoneNumber = "has_phone_number";
                 public const string PhotoId = "photo_id";
-                public const string PhotoUri = "photo_uri";
-                public const string LookupKey = "lookup";
             }
 
             public static class Photo
@@ -31,16 +25,10 @@ namespace Android.Provider
             {
                 public static readonly Android.Net.Uri ContentUri = Android.Net.Uri.Parse("content://com.android.contacts/data/phones");
                 public const string Number = "data1";
-                public const string NormalizedNumber = "data4";
 
                 public static class InterfaceConsts
                 {
-                    public const string Id = "_id";
                     public const string ContactId = "contact_id";
-                    public const string DisplayName = "display_name";
-                    public const string PhotoId = "photo_id";
-                    public const string Data1 = "data1";
-                    public const string Type = "data2";
                 }
             }
         }

@@ -17,9 +17,7 @@ namespace Android.Views
     {
         int Size();
         IMenuItem GetItem(int index);
-        IMenuItem FindItem(int id);
         IMenuItem Add(int groupId, int itemId, int order, string title);
-        void Clear();
     }
 
     /// <summary>The menu object behind IMenu (Android's MenuBuilder); the host may build one too.</summary>
@@ -28,9 +26,7 @@ namespace Android.Views
         readonly List<IMenuItem> _items = new List<IMenuItem>();
         public int Size() => _items.Count;
         public IMenuItem GetItem(int index) => _items[index];
-        public IMenuItem FindItem(int id) => _items.Find(i => i.ItemId == id);
         public IMenuItem Add(int groupId, int itemId, int order, string title) { var item = new HostMenuItem(itemId, title); _items.Add(item); return item; }
-        public void Clear() => _items.Clear();
     }
 
     /// <summary>A menu item (e.g. the toolbar's Home item, id Android.Resource.Id.Home, for OnOptionsItemSelected).</summary>

@@ -80,7 +80,6 @@ namespace Android.Views
         View Root { get { var v = this; while (v.Parent is View p) v = p; return v; } }
 
         public bool IsFocused => Root._focused == this;
-        public bool HasFocus => IsFocused;
 
         public bool RequestFocus()
         {
@@ -91,14 +90,6 @@ namespace Android.Views
             old?.FocusChange?.Invoke(old, new FocusChangeEventArgs(false));
             FocusChange?.Invoke(this, new FocusChangeEventArgs(true));
             return true;
-        }
-
-        public void ClearFocus()
-        {
-            var root = Root;
-            if (root._focused != this) return;
-            root._focused = null;
-            FocusChange?.Invoke(this, new FocusChangeEventArgs(false));
         }
 
         public View FindViewById(int id) => FindViewTraversal(id);

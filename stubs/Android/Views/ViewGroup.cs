@@ -32,8 +32,6 @@ namespace Android.Views
             if (_children.Remove(view)) view.Parent = null;
         }
 
-        public virtual void RemoveViewAt(int index) => RemoveView(_children[index]);
-
         public virtual void RemoveAllViews()
         {
             foreach (var c in _children) c.Parent = null;

@@ -41,14 +41,9 @@ namespace Android.Widget
         public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
         public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
-        public virtual bool HasStableIds => false;
-        public virtual bool IsEmpty => Count == 0;
         public virtual int ViewTypeCount => 1;
         public virtual int GetItemViewType(int position) => 0;
-        public virtual bool AreAllItemsEnabled() => true;
-        public virtual bool IsEnabled(int position) => true;
         public virtual void NotifyDataSetChanged() => DataSetChanged?.Invoke();
-        public virtual void NotifyDataSetInvalidated() => DataSetChanged?.Invoke();
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
@@ -70,7 +65,6 @@ namespace Android.Widget
         readonly int _resource;
 
         public ArrayAdapter(Context context, int textViewResourceId) : this(context, textViewResourceId, new List<T>()) { }
-        public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : this(context, textViewResourceId, new List<T>(objects)) { }
         public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects)
         {
             Context = context;
@@ -85,9 +79,6 @@ namespace Android.Widget
         public override long GetItemId(int position) => position;
 
         public void Add(T item) { _objects.Add(item); NotifyDataSetChanged(); }
-        public void Insert(T item, int index) { _objects.Insert(index, item); NotifyDataSetChanged(); }
-        public void Remove(T item) { _objects.Remove(item); NotifyDataSetChanged(); }
-        public void Clear() { _objects.Clear(); NotifyDataSetChanged(); }
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
@@ -113,6 +104,5 @@ namespace Android.Widget
         public abstract View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
         public abstract bool IsChildSelectable(int groupPosition, int childPosition);
         public virtual void NotifyDataSetChanged() => DataSetChanged?.Invoke();
-        public virtual void NotifyDataSetInvalidated() => DataSetChanged?.Invoke();
     }
 }

@@ -163,8 +163,6 @@ namespace Android.Widget
         public ExpandableListView(Context context) : base(context) { }
         public ExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public IExpandableListAdapter ExpandableListAdapter => _adapter;
-
         public void SetAdapter(IExpandableListAdapter adapter)
         {
             if (_adapter is BaseExpandableListAdapter old) old.DataSetChanged -= Refresh;

@@ -34,7 +34,6 @@ namespace Android.Widget
         public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) => _drawableLeft = left;
         public void SetTypeface(Typeface tf, TypefaceStyle style) => _style = style;
         public void AddTextChangedListener(ITextWatcher watcher) => _watchers.Add(watcher);
-        public void RemoveTextChangedListener(ITextWatcher watcher) => _watchers.Remove(watcher);
 
         void Change(int start, int before, string inserted)
         {

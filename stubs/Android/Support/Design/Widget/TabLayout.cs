@@ -14,9 +14,6 @@ namespace Android.Support.Design.Widget
         public TabLayout(Context context) : base(context) { }
         public TabLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public int TabCount => ChildCount;
-        public int SelectedTabPosition => _pager == null || ChildCount == 0 ? -1 : _pager.CurrentItem;
-
         public void SetupWithViewPager(ViewPager viewPager)
         {
             if (_pager != null) _pager.Changed -= Populate;

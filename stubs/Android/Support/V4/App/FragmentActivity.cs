@@ -1,17 +1,11 @@
 // Stand-in for Android.Support.V4.App.FragmentActivity: an activity hosting support fragments; its lifecycle drives theirs.
-using System;
-using Android.Runtime;
-
 namespace Android.Support.V4.App
 {
     public class FragmentActivity : Android.App.Activity
     {
         FragmentManager _fragments;
 
-        public FragmentActivity() { }
-        public FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public FragmentManager SupportFragmentManager => _fragments ??= new FragmentManager(this, null);
+        public FragmentManager SupportFragmentManager => _fragments ??= new FragmentManager(this);
 
         public override void OnBackPressed()
         {

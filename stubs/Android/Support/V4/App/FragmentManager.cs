@@ -13,7 +13,6 @@ namespace Android.Support.V4.App
         internal const int Initializing = 0, Created = 1, ActivityCreated = 2, Started = 3, Resumed = 4;
 
         internal readonly FragmentActivity Host;
-        internal readonly Fragment Parent;
         internal readonly List<Fragment> Active = new List<Fragment>();
         readonly List<FragmentTransaction> _pending = new List<FragmentTransaction>();
         readonly List<FragmentTransaction> _backStack = new List<FragmentTransaction>();
@@ -21,14 +20,10 @@ namespace Android.Support.V4.App
         bool _executing;
         internal bool StateSaved;
 
-        internal FragmentManager(FragmentActivity host, Fragment parent) { Host = host; Parent = parent; _state = parent?.State ?? Initializing; }
+        internal FragmentManager(FragmentActivity host) { Host = host; }
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
         public Fragment FindFragmentByTag(string tag) => Active.LastOrDefault(f => f.TagName == tag);
-        public Fragment FindFragmentById(int id) => Active.LastOrDefault(f => f.ContainerId == id && f.Added);
-        public IList<Fragment> Fragments => Active.Where(f => f.Added).ToList();
-        public int BackStackEntryCount => _backStack.Count;
-        public bool IsStateSaved => StateSaved;
 
         public bool ExecutePendingTransactions()
         {
@@ -47,11 +42,8 @@ namespace Android.Support.V4.App
                 }
             }
             finally { _executing = false; }
-            foreach (var f in Active.ToList()) f.ChildManagerOrNull?.ExecutePendingTransactions();
             return any;
         }
-
-        public void PopBackStack() => new Handler(Looper.MainLooper).Post(() => PopBackStackImmediate());
 
         public bool PopBackStackImmediate()
         {
@@ -82,16 +74,15 @@ namespace Android.Support.V4.App
         internal void AddFragment(Fragment f)
         {
             if (!Active.Contains(f)) Active.Add(f);
-            f.Manager = this; f.Added = true; f.Removing = false; f.Detached = false;
+            f.Manager = this; f.Added = true; f.Detached = false;
             MoveFragment(f, _state);
         }
 
         internal void RemoveFragment(Fragment f)
         {
-            f.Added = false; f.Removing = true;
+            f.Added = false;
             MoveFragment(f, Initializing);
             Active.Remove(f);
-            f.Removing = false;
         }
 
         internal void SetHidden(Fragment f, bool hidden)
@@ -99,11 +90,10 @@ namespace Android.Support.V4.App
             if (f.Hidden == hidden) return;
             f.Hidden = hidden;
             if (f.View != null) f.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
-            f.OnHiddenChanged(hidden);
         }
 
         ViewGroup Container(int id) =>
-            id == 0 ? null : (Parent != null ? Parent.View?.FindViewById(id) : Host?.FindViewById(id)) as ViewGroup
+            id == 0 ? null : Host.FindViewById(id) as ViewGroup
                 ?? throw new Java.Lang.IllegalArgumentException("No view found for id 0x" + id.ToString("x") + " (" + Android.Host.AppResources.NameOf(id) + ") for fragment " + GetType().Name);
 
         void MoveFragment(Fragment f, int target)
@@ -114,7 +104,6 @@ namespace Android.Support.V4.App
                 {
                     case Initializing:
                         f.Manager = this;
-                        f.OnAttach(Host);
                         f.OnCreate(null);
                         break;
                     case Created:
@@ -124,23 +113,16 @@ namespace Android.Support.V4.App
                         {
                             container?.AddView(f.View);
                             if (f.Hidden) f.View.Visibility = ViewStates.Gone;
-                            f.OnViewCreated(f.View, null);
                         }
-                        f.OnActivityCreated(null);
                         break;
-                    case ActivityCreated: f.OnStart(); break;
                     case Started: f.OnResume(); break;
                 }
                 f.State++;
-                f.ChildManagerOrNull?.MoveTo(f.State);
             }
             while (f.State > target)
             {
-                f.ChildManagerOrNull?.MoveTo(f.State - 1);
                 switch (f.State)
                 {
-                    case Resumed: f.OnPause(); break;
-                    case Started: f.OnStop(); break;
                     case ActivityCreated:
                         f.OnDestroyView();
                         if (f.View?.Parent is ViewGroup parent) parent.RemoveView(f.View);
@@ -148,7 +130,6 @@ namespace Android.Support.V4.App
                         break;
                     case Created:
                         f.OnDestroy();
-                        f.OnDetach();
                         f.Manager = null;
                         break;
                 }
@@ -171,8 +152,6 @@ namespace Android.Support.V4.App
 
         FragmentTransaction Do(Op op, Fragment f) { _ops.Add((op, f)); return this; }
 
-        public FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
-        public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
         public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
         {
             fragment.ContainerId = containerViewId;
@@ -186,18 +165,14 @@ namespace Android.Support.V4.App
             if (tag != null) fragment.TagName = tag;
             return Do(Op.Replace, fragment);
         }
-        public FragmentTransaction Remove(Fragment fragment) => Do(Op.Remove, fragment);
         public FragmentTransaction Hide(Fragment fragment) => Do(Op.Hide, fragment);
         public FragmentTransaction Show(Fragment fragment) => Do(Op.Show, fragment);
         public FragmentTransaction Detach(Fragment fragment) => Do(Op.Detach, fragment);
         public FragmentTransaction Attach(Fragment fragment) => Do(Op.Attach, fragment);
         public FragmentTransaction AddToBackStack(string name) { BackStack = true; return this; }
-        public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
-        public FragmentTransaction SetTransition(int transit) => this;
 
         public int Commit() => Commit(false);
         public int CommitAllowingStateLoss() => Commit(true);
-        public void CommitNow() { Commit(false); _manager.ExecutePendingTransactions(); }
         public void CommitNowAllowingStateLoss() { Commit(true); _manager.ExecutePendingTransactions(); }
 
         int Commit(bool allowStateLoss)
@@ -205,7 +180,7 @@ namespace Android.Support.V4.App
             if (_committed) throw new Java.Lang.IllegalStateException("commit already called");
             _committed = true;
             _manager.Enqueue(this, allowStateLoss);
-            return BackStack ? _manager.BackStackEntryCount : -1;
+            return -1;
         }
 
         /// <summary>Runs the operations (or, popping, undoes what they did in reverse).</summary>

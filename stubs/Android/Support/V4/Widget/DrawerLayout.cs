@@ -25,13 +25,9 @@ namespace Android.Support.V4.Widget
 
         public void OpenDrawer(int gravity) => OpenDrawer(Drawer(gravity));
         public void OpenDrawer(View drawerView) => _open.Add(drawerView);
-        public void CloseDrawer(int gravity) => CloseDrawer(Drawer(gravity));
         public void CloseDrawer(View drawerView) => _open.Remove(drawerView);
-        public void CloseDrawers() => _open.Clear();
         public bool IsDrawerOpen(int drawerGravity) => IsDrawerOpen(Drawer(drawerGravity));
         public bool IsDrawerOpen(View drawer) => _open.Contains(drawer);
-
-        public override void RemoveView(View view) { _open.Remove(view); base.RemoveView(view); }
 
         protected internal override bool ShowsChild(View child) => IndexOfChild(child) == 0 || _open.Contains(child);
 
