@@ -20,9 +20,12 @@ static class Program
     {
         var app = args.FirstOrDefault(a => !a.StartsWith("--")) ?? Path.Combine(AppContext.BaseDirectory, "TelteVio.Droid.dll");
         Device.LogToStderr = args.Contains("--log");
-        Device.Exited += code => { Console.WriteLine("exited " + code); Console.Out.Flush(); Environment.Exit(code); };
+        // What the app writes to the console is its log (logcat on a phone): stderr with --log, else dropped.
+        var answers = Console.Out;
+        Console.SetOut(Device.LogToStderr ? Console.Error : TextWriter.Null);
+        Device.Exited += code => { answers.WriteLine("exited " + code); answers.Flush(); Environment.Exit(code); };
         Device.Start(app);
-        Settle(null);
+        Settle(null, answers);
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -32,7 +35,7 @@ static class Program
             string answer;
             try { answer = Run(line); }
             catch (Exception e) { answer = "error: " + (e.InnerException ?? e).Message; }
-            Settle(answer);
+            Settle(answer, answers);
         }
         Device.Quit();
         return 0;
@@ -40,7 +43,7 @@ static class Program
 
     /// <summary>Waits for the UI thread to be idle, then prints the answer, new toasts, crashes and intents sent to other apps;
     /// a line "." ends every answer.</summary>
-    static void Settle(string answer)
+    static void Settle(string answer, TextWriter answers)
     {
         bool idle = Device.WaitIdle(_idleTimeout);
         var sb = new StringBuilder();
@@ -56,8 +59,8 @@ static class Program
                 ? "mail app: to " + string.Join(", ", i.GetStringArrayExtra(Android.Content.Intent.ExtraEmail) ?? new string[0])
                 : "other app: " + i).Append('\n');
         _intentsSeen = intents.Count;
-        Console.Write(sb.Append(".\n").ToString());
-        Console.Out.Flush();
+        answers.Write(sb.Append(".\n").ToString());
+        answers.Flush();
     }
 
     static string Run(string line)

@@ -1,0 +1,106 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace TelteVio.Tests
+{
+    /// <summary>
+    /// The app on the stand-in device, as a user runs it: the device runner (stubs/Runner) in its own process, pointed at
+    /// the test process's server replacement, driven by its typed commands. One data folder is one phone: a Phone started
+    /// again on the same folder is the app restarted.
+    /// </summary>
+    public sealed class Phone : IDisposable
+    {
+        static readonly string Root = FindRoot();
+        readonly Process _process;
+
+        public string DataFolder { get; }
+
+        public Phone(string dataFolder = null)
+        {
+            DataFolder = dataFolder ?? Directory.CreateTempSubdirectory("teltevio-phone-").FullName;
+            var runner = Path.Combine(Root, "stubs/Runner/bin", Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/'))), "net10.0/TelteVio.Runner.dll");
+            var info = new ProcessStartInfo("dotnet", '"' + runner + '"') { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            info.Environment["HOME"] = DataFolder;
+            info.Environment["TELTEVIO_BACKEND_URL"] = TestBackend.Url;
+            _process = Process.Start(info);
+            _process.ErrorDataReceived += (s, e) => { };
+            _process.BeginErrorReadLine();
+            Last = Read();
+        }
+
+        /// <summary>The answer to the last command.</summary>
+        public string Last { get; private set; }
+
+        /// <summary>Sends one runner command and returns its answer (the runner waits for the UI thread to be idle).</summary>
+        public string Do(string command)
+        {
+            _process.StandardInput.WriteLine(command);
+            _process.StandardInput.Flush();
+            Last = Read();
+            Assert.DoesNotContain("crash:", Last);
+            return Last;
+        }
+
+        public string Screen() => Do("screen");
+
+        public string Activity => Regex.Match(Screen(), @"activity: (\S+)").Groups[1].Value;
+
+        /// <summary>Waits until the screen shows the text, for work the app does off its UI thread.</summary>
+        public string WaitFor(string text, int seconds = 15)
+        {
+            var watch = Stopwatch.StartNew();
+            string screen;
+            while (!(screen = Screen()).Contains(text) && watch.Elapsed.TotalSeconds < seconds)
+                System.Threading.Thread.Sleep(200);
+            Assert.Contains(text, screen);
+            return screen;
+        }
+
+        string Read()
+        {
+            var sb = new StringBuilder();
+            string line;
+            while ((line = _process.StandardOutput.ReadLine()) != null && line != ".")
+                sb.Append(line).Append('\n');
+            return sb.ToString();
+        }
+
+        /// <summary>Signs up and logs in a new user; leaves the app on the main screen.</summary>
+        public string SignUpAndLogIn(string email = null, string password = "secret1")
+        {
+            email ??= "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+            Do("tap signUpButton");
+            Do("type signupEmail " + email);
+            Do("type loginPassword " + password);
+            Do("type signupReenterPassword " + password);
+            Do("tap signupSignupButton");
+            Do("dialog positive");
+            Do("tap signupAlreadyButton");
+            Do("type username " + email);
+            Do("type password " + password);
+            Do("tap submitbutton");
+            WaitFor("activity: MainActivity");
+            return email;
+        }
+
+        public void Dispose()
+        {
+            if (!_process.HasExited)
+            {
+                _process.StandardInput.WriteLine("quit");
+                if (!_process.WaitForExit(10000)) _process.Kill();
+            }
+        }
+
+        static string FindRoot()
+        {
+            var dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "TelteVio.sln"))) dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+    }
+}
