@@ -249,7 +249,6 @@ namespace TelteVio.Droid
                     alert.SetPositiveButton(currentActivity.GetString(Resource.String.logout), (senderAlert, args) =>
                     {
                         AppCore.Instance.Logout();
-                        ShowLoginActivity();
                     });
 
                     alert.SetNegativeButton(currentActivity.GetString(Resource.String.cancel), (senderAlert, args) =>

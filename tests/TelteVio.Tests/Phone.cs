@@ -102,5 +102,22 @@ namespace TelteVio.Tests
             while (!File.Exists(Path.Combine(dir, "TelteVio.sln"))) dir = Path.GetDirectoryName(dir);
             return dir;
         }
+
+        /// <summary>Buys the first free New York landline from the main screen (drawer, United States, area 212); returns
+        /// its number and leaves the app on the main screen.</summary>
+        public string BuyLine()
+        {
+            Do("home");
+            Do("tap chooseCountryButton");
+            Do("row chooseCountryListView 4");
+            Do("row landlineNumbersExpandableList 0");
+            Do("tap buyNumberButton");
+            Do("dialog positive");
+            var number = Regex.Match(WaitFor(" is yours."), @"The number (\S+) is yours").Groups[1].Value;
+            Do("dialog negative");
+            Do("back");
+            Do("back");
+            return number;
+        }
     }
 }
