@@ -117,6 +117,7 @@ static class Program
           .Append("  [stack: ").Append(string.Join(" > ", stack)).Append("]\n");
         if (Device.ActionBar?.IsHomeAsUp == true) sb.Append("up: shown\n");
         if (Device.ContentView is View content) sb.Append(content.DescribeTree());
+        if (Device.Audio.speakerphoneOn) sb.Append("audio: speaker on\n");
         if (Device.Dialog is DialogInfo d)
         {
             sb.Append(d.IsProgress ? "progress dialog:" : "dialog:");

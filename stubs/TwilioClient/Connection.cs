@@ -1,7 +1,7 @@
 // Stand-in for com.twilio.client.Connection of the Twilio Client SDK for Android (binding TwilioClient.Android:
 // IConnection, ConnectionState) and for what Twilio's cloud tells the backend replacement about a call: placing it
 // (POST /twilio/calls) and its status (POST /twilio/calls/{sid}/status). Listener callbacks run on the UI thread.
-// Muted and the digits sent are kept and readable, so tests can check them.
+// Muted and the digits sent are kept, readable and written to the device log (what the far end would notice).
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -9,6 +9,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using global::Android.OS;
 using global::Android.Runtime;
+using global::Android.Util;
 
 namespace TwilioClient.Android
 {
@@ -47,14 +48,23 @@ namespace TwilioClient.Android
 
         public IDictionary<string, string> Parameters { get; }
 
-        public bool Muted { get; set; }
+        public bool Muted
+        {
+            get => _muted;
+            set { _muted = value; Log.Debug("Twilio", "call " + CallSid + (value ? " muted" : " unmuted")); }
+        }
+        bool _muted;
 
         /// <summary>All digits sent on this connection, in order.</summary>
         public string Digits { get; private set; } = "";
 
         public void SetConnectionListener(IConnectionListener listener) => _listener = listener;
 
-        public void SendDigits(string digits) => Digits += digits;
+        public void SendDigits(string digits)
+        {
+            Digits += digits;
+            Log.Debug("Twilio", "call " + CallSid + " digits " + digits);
+        }
 
         public void Accept()
         {
@@ -70,13 +80,15 @@ namespace TwilioClient.Android
 
         public void Disconnect() => End("completed");
 
-        /// <summary>Places an outgoing call: Connecting, then Connected once Twilio's side has it.</summary>
+        /// <summary>Places an outgoing call: Connecting, then Connected once Twilio's side has it. The callee's phone rings a
+        /// second before it answers, as on a real network (so the app's call screen is up before the answer comes).</summary>
         internal void Place()
         {
             State = ConnectionState.Connecting;
             Twilio.Post(() => { if (State == ConnectionState.Connecting) _listener?.OnConnecting(this); });
-            string token = _device.Token;
             Chain(async () => {
+                await Task.Delay(1000);
+                string token = _device.Token;
                 string body = await Send("twilio/calls", new Dictionary<string, string> {
                     ["Token"] = token, ["To"] = Parameters["To"], ["From"] = Parameters["From"] });
                 CallSid = JsonDocument.Parse(body).RootElement.GetProperty("CallSid").GetString();

@@ -19,15 +19,15 @@ namespace TelteVio.Tests
 
         public string DataFolder { get; }
 
-        public Phone(string dataFolder = null)
+        public Phone(string dataFolder = null, string backendUrl = null)
         {
             DataFolder = dataFolder ?? Directory.CreateTempSubdirectory("teltevio-phone-").FullName;
             var runner = Path.Combine(Root, "stubs/Runner/bin", Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/'))), "net10.0/TelteVio.Runner.dll");
-            var info = new ProcessStartInfo("dotnet", '"' + runner + '"') { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            var info = new ProcessStartInfo("dotnet", '"' + runner + "\" --log") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             info.Environment["HOME"] = DataFolder;
-            info.Environment["TELTEVIO_BACKEND_URL"] = TestBackend.Url;
+            info.Environment["TELTEVIO_BACKEND_URL"] = backendUrl ?? TestBackend.Url;
             _process = Process.Start(info);
-            _process.ErrorDataReceived += (s, e) => { };
+            _process.ErrorDataReceived += (s, e) => { lock (_log) _log.Append(e.Data).Append('\n'); };
             _process.BeginErrorReadLine();
             Last = Read();
         }
@@ -102,5 +102,27 @@ namespace TelteVio.Tests
             while (!File.Exists(Path.Combine(dir, "TelteVio.sln"))) dir = Path.GetDirectoryName(dir);
             return dir;
         }
+
+        /// <summary>Buys the first free New York landline from the main screen (drawer, United States, area 212); returns
+        /// its number and leaves the app on the main screen.</summary>
+        public string BuyLine()
+        {
+            Do("home");
+            Do("tap chooseCountryButton");
+            Do("row chooseCountryListView 4");
+            Do("row landlineNumbersExpandableList 0");
+            Do("tap buyNumberButton");
+            Do("dialog positive");
+            var number = Regex.Match(WaitFor(" is yours."), @"The number (\S+) is yours").Groups[1].Value;
+            Do("dialog negative");
+            Do("back");
+            Do("back");
+            return number;
+        }
+
+        readonly StringBuilder _log = new StringBuilder();
+
+        /// <summary>The app's log so far (the runner's --log on stderr).</summary>
+        public string Log { get { lock (_log) return _log.ToString(); } }
     }
 }
