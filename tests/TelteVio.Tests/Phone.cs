@@ -35,6 +35,11 @@ namespace TelteVio.Tests
         /// <summary>The answer to the last command.</summary>
         public string Last { get; private set; }
 
+        readonly StringBuilder _log = new StringBuilder();
+
+        /// <summary>The app's log so far (the runner's --log on stderr).</summary>
+        public string Log { get { lock (_log) return _log.ToString(); } }
+
         /// <summary>Sends one runner command and returns its answer (the runner waits for the UI thread to be idle).</summary>
         public string Do(string command)
         {
@@ -119,10 +124,5 @@ namespace TelteVio.Tests
             Do("back");
             return number;
         }
-
-        readonly StringBuilder _log = new StringBuilder();
-
-        /// <summary>The app's log so far (the runner's --log on stderr).</summary>
-        public string Log { get { lock (_log) return _log.ToString(); } }
     }
 }
