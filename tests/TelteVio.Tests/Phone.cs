@@ -19,21 +19,26 @@ namespace TelteVio.Tests
 
         public string DataFolder { get; }
 
-        public Phone(string dataFolder = null)
+        public Phone(string dataFolder = null, string backendUrl = null)
         {
             DataFolder = dataFolder ?? Directory.CreateTempSubdirectory("teltevio-phone-").FullName;
             var runner = Path.Combine(Root, "stubs/Runner/bin", Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/'))), "net10.0/TelteVio.Runner.dll");
-            var info = new ProcessStartInfo("dotnet", '"' + runner + '"') { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            var info = new ProcessStartInfo("dotnet", '"' + runner + "\" --log") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             info.Environment["HOME"] = DataFolder;
-            info.Environment["TELTEVIO_BACKEND_URL"] = TestBackend.Url;
+            info.Environment["TELTEVIO_BACKEND_URL"] = backendUrl ?? TestBackend.Url;
             _process = Process.Start(info);
-            _process.ErrorDataReceived += (s, e) => { };
+            _process.ErrorDataReceived += (s, e) => { lock (_log) _log.Append(e.Data).Append('\n'); };
             _process.BeginErrorReadLine();
             Last = Read();
         }
 
         /// <summary>The answer to the last command.</summary>
         public string Last { get; private set; }
+
+        readonly StringBuilder _log = new StringBuilder();
+
+        /// <summary>The app's log so far (the runner's --log on stderr).</summary>
+        public string Log { get { lock (_log) return _log.ToString(); } }
 
         /// <summary>Sends one runner command and returns its answer (the runner waits for the UI thread to be idle).</summary>
         public string Do(string command)
