@@ -190,12 +190,16 @@ namespace TelteVio.Tests
         public async Task CallsStillGoOutAfterTheVoiceTokenExpires()
         {
             await using var server = TelteVio.Backend.Server.Build(new[] {
-                "--urls", "http://127.0.0.1:0", "--balance", "20", "--token-seconds", "2", "--Logging:LogLevel:Default", "Warning" });
+                "--urls", "http://127.0.0.1:0", "--balance", "20", "--token-seconds", "6", "--Logging:LogLevel:Default", "Warning" });
             await server.StartAsync();
             using var phone = new Phone(backendUrl: server.Urls.First());
             phone.SignUpAndLogIn();
             phone.BuyLine();
-            Thread.Sleep(3000);
+            // Right after the device reported the expired token (31205) and the app took a new one.
+            bool Renewed(string log) => log.LastIndexOf("31205") is int e && e >= 0 && log.IndexOf("TwilioTokenRequestSuccessHandler", e) >= 0;
+            for (int i = 0; i < 150 && !Renewed(phone.Log); i++)
+                Thread.Sleep(100);
+            Assert.True(Renewed(phone.Log));
             Dial(phone, "5");
             phone.WaitFor("#callStatusText \"00:00:0");
             phone.Do("tap callEndCallButton");
