@@ -9,4 +9,6 @@ dotnet stubs/Backend/bin/Debug/net10.0/TelteVio.Backend.dll --urls "http://127.0
 server=$!
 trap 'kill $server' EXIT
 sleep 2
-TELTEVIO_BACKEND_URL="http://127.0.0.1:$port" dotnet stubs/Runner/bin/Debug/net10.0/TelteVio.Runner.dll
+# The app gets the server by name: WebSocket4Net (the app's socket library) loses a connect to an IP address that
+# completes at once, as loopback ones sometimes do, and never sends its handshake, so the app's socket stayed shut.
+TELTEVIO_BACKEND_URL="http://localhost:$port" dotnet stubs/Runner/bin/Debug/net10.0/TelteVio.Runner.dll

@@ -10,7 +10,7 @@ using Android.Views;
 
 static class Program
 {
-    const string Help = "commands: screen | tap <id> | longtap <id> | type <id> <text> | row <listId> <n> | dialog <button text|positive|negative> | "
+    const string Help = "commands: screen | tap <id> [n] | longtap <id> | type <id> <text> | row <listId> <n> | dialog <button text|positive|negative> | "
         + "back | home | start <Activity> [key=value…] | launch | network none|wifi|mobile | contacts <file> | pick <n> | idle [seconds] | quit";
 
     static TimeSpan _idleTimeout = TimeSpan.FromSeconds(15);
@@ -71,7 +71,7 @@ static class Program
         switch (words[0])
         {
             case "screen": return Screen();
-            case "tap": return Do(Arg(1), v => v.Tap());
+            case "tap": return Do(Arg(1), v => v.Tap(), words.Length > 2 ? int.Parse(words[2]) : 0);
             case "longtap": return Do(Arg(1), v => v.LongTap());
             case "type": return Do(Arg(1), v => v.Type(Unquote(line.Substring(line.IndexOf(words[1], 4) + words[1].Length).Trim())));
             case "row": return Do(Arg(1), v => v is ViewGroup g && g.TapRow(int.Parse(Arg(2))));
@@ -99,14 +99,18 @@ static class Program
 
     static string Unquote(string s) => s.Length >= 2 && s[0] == '"' && s[^1] == '"' ? s.Substring(1, s.Length - 2) : s;
 
-    /// <summary>Finds a shown view by id name and acts on it (an open dialog takes every touch).</summary>
-    static string Do(string idName, Func<View, bool> act) => Device.RunOnUiThread(() =>
+    /// <summary>Finds the nth (from 0) shown view with that id name and acts on it (an open dialog takes every touch).</summary>
+    static string Do(string idName, Func<View, bool> act, int nth = 0) => Device.RunOnUiThread(() =>
     {
         if (Device.Dialog != null) return "error: a dialog is open";
-        var view = Device.ContentView?.FindShown(idName);
+        var view = Shown(Device.ContentView, idName).ElementAtOrDefault(nth);
         if (view == null) return "error: no shown view #" + idName;
         return act(view) ? "ok" : "error: #" + idName + " did not take it (disabled or not clickable)";
     });
+
+    static IEnumerable<View> Shown(View v, string idName) =>
+        v == null || v.Visibility != ViewStates.Visible ? Enumerable.Empty<View>()
+        : v.IdName == idName ? new[] { v } : v.HostChildren.SelectMany(c => Shown(c, idName));
 
     static string Screen() => Device.RunOnUiThread(() =>
     {

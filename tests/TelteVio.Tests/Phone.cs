@@ -25,7 +25,8 @@ namespace TelteVio.Tests
             var runner = Path.Combine(Root, "stubs/Runner/bin", Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/'))), "net10.0/TelteVio.Runner.dll");
             var info = new ProcessStartInfo("dotnet", '"' + runner + "\" --log") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             info.Environment["HOME"] = DataFolder;
-            info.Environment["TELTEVIO_BACKEND_URL"] = backendUrl ?? TestBackend.Url;
+            // By name, not by address: see start.sh.
+            info.Environment["TELTEVIO_BACKEND_URL"] = (backendUrl ?? TestBackend.Url).Replace("127.0.0.1", "localhost");
             _process = Process.Start(info);
             _process.ErrorDataReceived += (s, e) => { lock (_log) _log.Append(e.Data).Append('\n'); };
             _process.BeginErrorReadLine();
@@ -108,9 +109,9 @@ namespace TelteVio.Tests
             return dir;
         }
 
-        /// <summary>Buys the first free New York landline from the main screen (drawer, United States, area 212); returns
-        /// its number and leaves the app on the main screen.</summary>
-        public string BuyLine()
+        /// <summary>Buys the first free New York landline from the main screen (drawer, United States, area 212), naming it
+        /// in its settings if a name is given; returns its number and leaves the app on the main screen.</summary>
+        public string BuyLine(string name = null)
         {
             Do("home");
             Do("tap chooseCountryButton");
@@ -119,7 +120,8 @@ namespace TelteVio.Tests
             Do("tap buyNumberButton");
             Do("dialog positive");
             var number = Regex.Match(WaitFor(" is yours."), @"The number (\S+) is yours").Groups[1].Value;
-            Do("dialog negative");
+            if (name == null) Do("dialog negative");
+            else foreach (var c in new[] { "dialog positive", "type numberSettings_numberDescriptionEditText " + name, "tap numberSettings_SaveButton" }) Do(c);
             Do("back");
             Do("back");
             return number;

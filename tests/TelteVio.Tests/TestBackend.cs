@@ -24,7 +24,8 @@ namespace TelteVio.Tests
                 "--urls", "http://127.0.0.1:0", "--balance", StartBalance.ToString(), "--Logging:LogLevel:Default", "Warning" });
             app.StartAsync().GetAwaiter().GetResult();
             Url = app.Urls.First();
-            Environment.SetEnvironmentVariable("TELTEVIO_BACKEND_URL", Url);
+            // The app's code gets the server by name, not by address: see start.sh.
+            Environment.SetEnvironmentVariable("TELTEVIO_BACKEND_URL", Url.Replace("127.0.0.1", "localhost"));
         }
 
         static readonly HttpClient http = new HttpClient();

@@ -136,6 +136,7 @@ namespace Android.Views
             if (!Enabled) yield return "disabled";
             if (IsFocused) yield return "focused";
             if (Selected) yield return "selected";
+            if (BackgroundResourceId != 0) yield return "bg " + (Android.Host.AppResources.NameOf(BackgroundResourceId) ?? BackgroundResourceId.ToString());
         }
 
         /// <summary>One line: type, #id, "text", [state].</summary>
