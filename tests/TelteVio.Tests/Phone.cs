@@ -109,14 +109,15 @@ namespace TelteVio.Tests
             return dir;
         }
 
-        /// <summary>Buys the first free New York landline from the main screen (drawer, United States, area 212), naming it
-        /// in its settings if a name is given; returns its number and leaves the app on the main screen.</summary>
-        public string BuyLine(string name = null)
+        /// <summary>Buys the first free New York landline from the main screen (drawer, United States, area 212; or the first
+        /// area or the mobile tab of another country row), naming it in its settings if a name is given; returns its number
+        /// and leaves the app on the main screen.</summary>
+        public string BuyLine(string name = null, int countryRow = 4, bool mobile = false)
         {
             Do("home");
             Do("tap chooseCountryButton");
-            Do("row chooseCountryListView 4");
-            Do("row landlineNumbersExpandableList 0");
+            Do("row chooseCountryListView " + countryRow);
+            Do(mobile ? "row tabs 1" : "row landlineNumbersExpandableList 0");
             Do("tap buyNumberButton");
             Do("dialog positive");
             var number = Regex.Match(WaitFor(" is yours."), @"The number (\S+) is yours").Groups[1].Value;
