@@ -29,9 +29,7 @@ namespace TelteVio.Common
 
 		static readonly string BackendSetting = System.Environment.GetEnvironmentVariable("TELTEVIO_BACKEND_URL")?.TrimEnd('/');
 
-		// WebSocket4Net 0.15.1 (SuperSocket.ClientEngine.Core 0.9.0) loses a connect to an IP address that completes at once
-		// and then never opens (about 1 login in 7 on loopback); to a host name it connects through DNS and opens every time.
-		public static readonly string WebSocketUrl = BackendSetting == null ? "wss://" + BackendBaseUrl + "/Socket" : "ws" + BackendSetting.Substring(4).Replace("//127.0.0.1:", "//localhost:") + "/Socket";
+		public static readonly string WebSocketUrl = BackendSetting == null ? "wss://" + BackendBaseUrl + "/Socket" : "ws" + BackendSetting.Substring(4) + "/Socket";
 
 		public static readonly string BackendHostUrl = BackendSetting ?? "https://" + BackendBaseUrl;
 	}

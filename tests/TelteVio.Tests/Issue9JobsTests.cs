@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -76,6 +77,9 @@ namespace TelteVio.Tests
             phone.Do("tap callNavigationKeypadButton");
             phone.Do("tap button7");
             Assert.Contains("audio: speaker on", phone.Screen());
+            // The app's log reaches the test on the runner's stderr, a moment after the screen.
+            for (int i = 0; i < 50 && !Regex.IsMatch(phone.Log, "call CA\\S+ digits 7"); i++)
+                Thread.Sleep(100);
             Assert.Matches("call CA\\S+ muted", phone.Log);
             Assert.Matches("call CA\\S+ digits 7", phone.Log);
             phone.Do("tap callEndCallButton");
