@@ -554,6 +554,19 @@ namespace TelteVio.Backend
                 return Ok(new { CallSid = sid });
             });
 
+            // Time passing for a line: its paid month is over (ValidTo a day ago), as a month later on the real server.
+            app.MapPost("/webhook/expire", async (HttpContext c) =>
+            {
+                var number = (await Form(c))["Number"].ToString();
+                lock (store.Lock)
+                {
+                    if (!store.Owners.TryGetValue(number, out var owner))
+                        return Error(404, "NOT_FOUND", "Number is no user's line.");
+                    owner.Lines.First(l => l.PhoneNumber == number).ValidTo = Store.Now().AddDays(-1);
+                }
+                return Ok(new { Number = number });
+            });
+
             app.MapPost("/webhook/sms", async (HttpContext c) =>
             {
                 var f = await Form(c);

@@ -58,7 +58,7 @@ namespace TelteVio.Tests
         }
 
         [Fact]
-        public void CallGoesOutFromTheActiveLineWithMuteSpeakerAndDigitsAndIsLoggedAsOutgoing()
+        public async Task CallGoesOutFromTheActiveLineWithMuteSpeakerAndDigitsAndIsLoggedAsOutgoing()
         {
             using var phone = new Phone();
             phone.SignUpAndLogIn();
@@ -86,6 +86,14 @@ namespace TelteVio.Tests
             Assert.Equal("MainActivity", phone.Activity);
             phone.Do("tap tab_calls");
             Assert.Matches("outgoing_call_icon\\]\\s+.*\\s+TextView #callSender \"555\"", phone.Screen());
+            // A month later the line has expired: the restarted app alerts and dials nothing.
+            await TestBackend.Webhook("/webhook/expire", ("Number", line));
+            phone.Dispose();
+            using var later = new Phone(phone.DataFolder);
+            later.WaitFor("activity: MainActivity");
+            Dial(later, "55");
+            Assert.Contains("This line has expired", later.Screen());
+            Assert.Equal("MainActivity", later.Activity);
         }
 
         [Fact]
