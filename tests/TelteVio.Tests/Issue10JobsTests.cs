@@ -1,4 +1,3 @@
-using System.IO;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -12,13 +11,6 @@ namespace TelteVio.Tests
         static Task Sms(string from, string to, string body) =>
             TestBackend.Webhook("/webhook/sms", ("From", from), ("To", to), ("Body", body));
 
-        static string Contacts(string lines)
-        {
-            var file = Path.GetTempFileName();
-            File.WriteAllText(file, lines + "\n");
-            return file;
-        }
-
         [Fact]
         public async Task MessagesTabListsConversationsWithContactNameUnreadCountAndBadge()
         {
@@ -27,7 +19,7 @@ namespace TelteVio.Tests
             var line = phone.BuyLine("Line");
             phone.Do("tap tab_messages");
             Assert.Contains("#conversationDefaultPageTitle \"No messages yet\"", phone.Screen());
-            phone.Do("contacts " + Contacts("Carol: +15550001111"));
+            phone.LoadContacts("Carol: +15550001111");
             await Sms("+15550001111", line, "hi there");
             phone.Do("tap tab_home");
             phone.WaitFor("BottomBarBadge \"1\"");
@@ -50,7 +42,7 @@ namespace TelteVio.Tests
             using var phone = new Phone();
             phone.SignUpAndLogIn();
             phone.BuyLine(mobile: true);
-            phone.Do("contacts " + Contacts("Dave: +15550002222"));
+            phone.LoadContacts("Dave: +15550002222");
             phone.Do("tap tab_messages");
             phone.Do("tap newMessageButton");
             phone.Do("tap conversation_addUserButton");
@@ -153,7 +145,7 @@ namespace TelteVio.Tests
             using var phone = new Phone();
             phone.SignUpAndLogIn();
             var line = phone.BuyLine("Line");
-            phone.Do("contacts " + Contacts("Erin: +15550006661, +15550006662"));
+            phone.LoadContacts("Erin: +15550006661, +15550006662");
             await Sms("+15550006661", line, "call me");
             phone.Do("tap tab_messages");
             phone.WaitFor("#message_sender_name \"Erin\"");

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace TelteVio.Tests
@@ -12,9 +11,7 @@ namespace TelteVio.Tests
         {
             using var phone = new Phone();
             phone.SignUpAndLogIn();
-            var contacts = Path.Combine(phone.DataFolder, "contacts.txt");
-            File.WriteAllText(contacts, "Zoe Park: +1 555 010 3000\nAlice Brown: +1 (555) 010-1000, +1 555 010 1001\nBob Stone: +15550102000\n");
-            phone.Do("contacts " + contacts);
+            phone.LoadContacts("Zoe Park: +1 555 010 3000\nAlice Brown: +1 (555) 010-1000, +1 555 010 1001\nBob Stone: +15550102000\n");
             phone.Do("tap tab_dial");
             phone.Do("start ContactsActivity");
             Assert.Matches("row 0: .*\"Alice Brown\"\n *row 1: .*\"Bob Stone\"\n *row 2: .*\"Zoe Park\"", phone.Screen());

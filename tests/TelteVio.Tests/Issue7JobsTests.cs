@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -8,15 +7,6 @@ namespace TelteVio.Tests
     [Collection("Phone")]
     public class Issue7JobsTests
     {
-        static string NewEmail() => "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
-
-        static void LogIn(Phone phone, string email, string password)
-        {
-            phone.Do("type username " + email);
-            phone.Do("type password " + password);
-            phone.Do("tap submitbutton");
-        }
-
         [Fact]
         public void WelcomeLoginAndSignUpButtonsOpenTheirScreens()
         {
@@ -33,7 +23,7 @@ namespace TelteVio.Tests
         public void SignUpAlertsTheServersReasonForADifferingConfirmAndATakenEmail()
         {
             using var phone = new Phone();
-            var email = NewEmail();
+            var email = Phone.NewEmail();
             phone.Do("tap signUpButton");
             phone.Do("type signupEmail " + email);
             phone.Do("type loginPassword secret1");
@@ -52,7 +42,7 @@ namespace TelteVio.Tests
         [Fact]
         public async Task LogInAlertsOnEmptyCredentialsAndOnAWrongPasswordAndDropsTheProgressDialog()
         {
-            var email = NewEmail();
+            var email = Phone.NewEmail();
             await TestBackend.Webhook("/api/Account/Register", ("Email", email), ("Password", "secret1"), ("ConfirmPassword", "secret1"));
             using var phone = new Phone();
             phone.Do("tap loginButton");
@@ -136,7 +126,7 @@ namespace TelteVio.Tests
             phone.WaitFor("activity: AccountSettingsActivity");
             using var other = new Phone();
             other.Do("tap loginButton");
-            LogIn(other, email, "newpass1");
+            other.LogIn(email, "newpass1");
             other.WaitFor("activity: MainActivity");
         }
 
@@ -161,7 +151,7 @@ namespace TelteVio.Tests
             phone.Dispose();
             using var again = new Phone(phone.DataFolder);
             Assert.Equal("LoginActivity", again.Activity);
-            LogIn(again, email, "secret1");
+            again.LogIn(email, "secret1");
             again.WaitFor("activity: MainActivity");
             again.Do("home");
             again.Do("row drawerMenuList 0");
@@ -175,7 +165,7 @@ namespace TelteVio.Tests
             {
                 offline.Do("network none");
                 offline.Do("tap loginButton");
-                LogIn(offline, "someone@example.com", "secret1");
+                offline.LogIn("someone@example.com", "secret1");
                 Assert.Contains("message=\"No internet connection.\"", offline.Screen());
             }
             const string refused = "message=\"Mobile data is turned off for TelteVio in Account settings.\"";

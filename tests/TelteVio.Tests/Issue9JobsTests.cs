@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -21,20 +20,13 @@ namespace TelteVio.Tests
             phone.Do("tap dialNavigationButton2");
         }
 
-        static void LoadContacts(Phone phone, string lines)
-        {
-            var file = Path.Combine(phone.DataFolder, "contacts.txt");
-            File.WriteAllText(file, lines);
-            phone.Do("contacts " + file);
-        }
-
         [Fact]
         public void DialTabTypesKeysClearsSwitchesTheLineAndTakesAPickedContact()
         {
             using var phone = new Phone();
             phone.SignUpAndLogIn();
             var lines = new[] { phone.BuyLine(), phone.BuyLine() };
-            LoadContacts(phone, "Alice Smith: +15551110001\n");
+            phone.LoadContacts("Alice Smith: +15551110001\n");
             phone.Do("tap tab_dial");
             foreach (var key in new[] { "1", "9", "Star", "Pound" }) phone.Do("tap rLayoutDialpadButton" + key);
             phone.Do("longtap rLayoutDialpadButton0");
@@ -102,7 +94,7 @@ namespace TelteVio.Tests
             using var phone = new Phone();
             phone.SignUpAndLogIn();
             var line = phone.BuyLine();
-            LoadContacts(phone, "Carol White: +15553330003\n");
+            phone.LoadContacts("Carol White: +15553330003\n");
             await Call("+15553330003", line);
             Assert.Contains("#number_text_view \"Carol White\"", phone.WaitFor("activity: IncomingCallActivity"));
             phone.Do("tap incoming_call_activity_call_button");

@@ -75,10 +75,28 @@ namespace TelteVio.Tests
             return sb.ToString();
         }
 
+        public static string NewEmail() => "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+
+        /// <summary>Types the credentials on the login screen and submits them.</summary>
+        public void LogIn(string email, string password)
+        {
+            Do("type username " + email);
+            Do("type password " + password);
+            Do("tap submitbutton");
+        }
+
+        /// <summary>Loads the device's contacts, a line each: "Name: +1555…, +1555…".</summary>
+        public void LoadContacts(string lines)
+        {
+            var file = Path.Combine(DataFolder, "contacts.txt");
+            File.WriteAllText(file, lines);
+            Do("contacts " + file);
+        }
+
         /// <summary>Signs up and logs in a new user; leaves the app on the main screen.</summary>
         public string SignUpAndLogIn(string email = null, string password = "secret1")
         {
-            email ??= "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+            email ??= NewEmail();
             Do("tap signUpButton");
             Do("type signupEmail " + email);
             Do("type loginPassword " + password);
@@ -86,9 +104,7 @@ namespace TelteVio.Tests
             Do("tap signupSignupButton");
             Do("dialog positive");
             Do("tap signupAlreadyButton");
-            Do("type username " + email);
-            Do("type password " + password);
-            Do("tap submitbutton");
+            LogIn(email, password);
             WaitFor("activity: MainActivity");
             return email;
         }
