@@ -1,8 +1,9 @@
 // Replacement of the TelteVio server: the REST API and /Socket that ServiceManager and WebSocketClient call
 // (GAPS.md §3), the side Twilio's cloud would use (/twilio/...: device channel and call reports of the Twilio
 // stand-in) and the tester webhooks a phone network would call (/webhook/...). Kestrel on the address given
-// with --urls; --balance N (starting balance of new accounts, default 0); --token-seconds N (capability token
-// lifetime, default 3600). All state in memory (Store.cs); the catalogue comes from catalogue.json.
+// with --urls; --token-seconds N (capability token lifetime, default 3600). New accounts start with no credit;
+// only a test's own call, Server.Build(args, startBalance), gives them some. All state in memory (Store.cs); the
+// catalogue comes from catalogue.json.
 using System.Globalization;
 using System.Net.WebSockets;
 using System.Text;
@@ -87,12 +88,12 @@ namespace TelteVio.Backend
             catch (Exception) { }
         }
 
-        public static WebApplication Build(string[] args)
+        public static WebApplication Build(string[] args, decimal startBalance = 0)
         {
             var builder = WebApplication.CreateBuilder(args);
             builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
             var store = new Store(Path.Combine(AppContext.BaseDirectory, "catalogue.json"),
-                decimal.Parse(builder.Configuration["balance"] ?? "0", CultureInfo.InvariantCulture),
+                startBalance,
                 int.Parse(builder.Configuration["token-seconds"] ?? "3600", CultureInfo.InvariantCulture));
             var app = builder.Build();
             var log = app.Logger;

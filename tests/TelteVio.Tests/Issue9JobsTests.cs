@@ -194,7 +194,7 @@ namespace TelteVio.Tests
         public async Task CallsStillGoOutAfterTheVoiceTokenExpires()
         {
             await using var server = TelteVio.Backend.Server.Build(new[] {
-                "--urls", "http://127.0.0.1:0", "--balance", "20", "--token-seconds", "6", "--Logging:LogLevel:Default", "Warning" });
+                "--urls", "http://127.0.0.1:0", "--token-seconds", "6", "--Logging:LogLevel:Default", "Warning" }, TestBackend.StartBalance);
             await server.StartAsync();
             using var phone = new Phone(backendUrl: server.Urls.First());
             phone.SignUpAndLogIn();

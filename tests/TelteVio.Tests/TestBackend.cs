@@ -21,7 +21,7 @@ namespace TelteVio.Tests
         internal static void Start()
         {
             var app = TelteVio.Backend.Server.Build(new[] {
-                "--urls", "http://127.0.0.1:0", "--balance", StartBalance.ToString(), "--Logging:LogLevel:Default", "Warning" });
+                "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default", "Warning" }, StartBalance);
             app.StartAsync().GetAwaiter().GetResult();
             Url = app.Urls.First();
             // The app's code gets the server by name, not by address: see start.sh.
