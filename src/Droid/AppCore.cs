@@ -368,6 +368,10 @@ namespace TelteVio.Droid
                 return;
             }
 
+            // The called line becomes the active one, as PerformCall does for its line, so the
+            // call screens name it.
+            SetActiveNumber(toNumber);
+
             // The call is recorded first, then listeners are told, then the incoming call screen
             // opens for the caller.
             CallInitialized(TwilioGetConnectionFromNumber(), toNumber);

@@ -304,11 +304,8 @@ namespace TelteVio.Droid.Activities
 					else
 					{
 						RemoveMarkedListItems ();
+						EnableDeleteButton (false);
 					}
-
-					// Runs right after the dialog is shown, before the user answers, so the delete
-					// button is disabled even if the user cancels.
-					EnableDeleteButton (false);
 				};
 			}
 		}

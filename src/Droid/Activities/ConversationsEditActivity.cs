@@ -256,10 +256,8 @@ namespace TelteVio.Droid.Activities
 					else
 					{
 						RemoveMarkedListItems();
+						EnableDeleteButton(false);
 					}
-					// This runs before the user answers the delete-all dialog, so the button is
-					// disabled even if they choose No.
-					EnableDeleteButton(false);
                 };
             }
         }

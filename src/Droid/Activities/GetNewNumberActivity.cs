@@ -116,6 +116,8 @@ namespace TelteVio.Droid.Activities
                     string locationString = _locationEditText?.Text;
 
                     var appCore = AppCore.Instance;
+                    // The number screen reads the country from AppCore, as after ChooseCountryActivity.
+                    appCore?.SetSelectedCountryCode(isoCode);
                     appCore?.RequestAvailablePhoneNumbers(isoCode, locationString);
                 };
             }
@@ -137,21 +139,32 @@ namespace TelteVio.Droid.Activities
                 };
             }
 
-            // These handlers are attached to the shared AppCore on every OnCreate and are never
-            // removed.
-            AppCore.Instance.AvailableNumbersListUpdated += (object sender, EventArgs e) =>
-            {
-                // The result screen opens when the numbers list is updated, and only then is the
-                // progress bar hidden.
-                ShowChooseNumberActivity();
-                UiManager.Instance?.ShowProgressBar(false);
-            };
+            // These handlers are attached to the shared AppCore on every OnCreate and removed in
+            // OnDestroy.
+            AppCore.Instance.AvailableNumbersListUpdated += AvailableNumbersListUpdatedHandler;
+            AppCore.Instance.AvailableCountriesListUpdated += AvailableCountriesListUpdatedHandler;
+        }
 
-            AppCore.Instance.AvailableCountriesListUpdated += (object sender, EventArgs e) =>
-            {
-                FillSpinner();
-                UiManager.Instance?.ShowProgressBar(false);
-            };
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            AppCore.Instance.AvailableNumbersListUpdated -= AvailableNumbersListUpdatedHandler;
+            AppCore.Instance.AvailableCountriesListUpdated -= AvailableCountriesListUpdatedHandler;
+        }
+
+        void AvailableNumbersListUpdatedHandler(object sender, EventArgs e)
+        {
+            // The result screen opens when the numbers list is updated, and only then is the
+            // progress bar hidden.
+            ShowChooseNumberActivity();
+            UiManager.Instance?.ShowProgressBar(false);
+        }
+
+        void AvailableCountriesListUpdatedHandler(object sender, EventArgs e)
+        {
+            FillSpinner();
+            UiManager.Instance?.ShowProgressBar(false);
         }
 
         private void ShowChooseNumberActivity()

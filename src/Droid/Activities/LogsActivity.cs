@@ -863,6 +863,8 @@ namespace TelteVio.Droid.Activities
                                 {
                                     string otherNumber = allCalls[pos].OtherNumber;
 
+                                    // The call goes out on the line whose logs are shown.
+                                    AppCore.Instance.SetActiveNumber(_number);
                                     if (AppCore.Instance.CallToNumber(otherNumber))
                                         ShowOutgoingCallActivity(otherNumber);
                                     return;

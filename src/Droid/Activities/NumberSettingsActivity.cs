@@ -56,8 +56,7 @@ namespace TelteVio.Droid.Activities
             // contents.
             _currentNumberInfo = new NumbersListEventArgs(AppCore.Instance.GetNumberInfo(_number));
 
-            // Subscribed on every create with no matching unsubscribe here, so each creation adds
-            // another handler to the shared AppCore events.
+            // Removed in OnDestroy, so replies only reach this activity while it exists.
             AppCore.Instance.NumberReleased += OnNumberReleased;
             // Failure path for the release started from the delete confirmation; it hides the
             // progress bar and stays on this screen.
@@ -67,6 +66,14 @@ namespace TelteVio.Droid.Activities
             SetToolbarTitle(_number);
 
             InitializeControls();
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            AppCore.Instance.NumberReleased -= OnNumberReleased;
+            AppCore.Instance.ReleasePhoneNumberFailed -= ReleasePhoneNumberFailed;
         }
         #endregion
 

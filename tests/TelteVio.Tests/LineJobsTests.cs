@@ -9,9 +9,9 @@ using Xunit;
 
 namespace TelteVio.Tests
 {
-    /// <summary>Line jobs (issue 8): home tab, buying a line, a refused purchase, line settings, release, line logs.</summary>
+    /// <summary>Line jobs: home tab, buying a line, a refused purchase, line settings, release, line logs.</summary>
     [Collection("Phone")]
-    public class Issue8JobsTests
+    public class LineJobsTests
     {
         [Fact]
         public async Task HomeTabShowsWelcomeThenEachLineWithItsButtons()
@@ -150,7 +150,7 @@ namespace TelteVio.Tests
             phone.Do("tap numberSettings_DeleteNumberButton");
             Assert.Contains("Release the number " + number + "?", phone.Screen());
             phone.Do("dialog Yes");
-            phone.WaitFor("title=\"Line released\"");
+            Assert.Contains("message=\"Your line " + number + " was released.\"", phone.WaitFor("title=\"Line released\""));
             phone.Do("dialog OK");
             var screen = phone.WaitFor("#getNewNumberButton");
             Assert.DoesNotContain(number, screen);

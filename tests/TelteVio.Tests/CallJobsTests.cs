@@ -9,7 +9,7 @@ namespace TelteVio.Tests
 {
     /// <summary>Call jobs: dial tab, placing a call, incoming and missed calls, the calls tab, voice token refresh.</summary>
     [Collection("Phone")]
-    public class Issue9JobsTests
+    public class CallJobsTests
     {
         static Task<string> Call(string from, string to) => TestBackend.Webhook("/webhook/call", ("From", from), ("To", to));
 
@@ -157,7 +157,7 @@ namespace TelteVio.Tests
             for (int i = 0; i < 2; i++)
             {
                 await Call("+15557770007", second);
-                phone.WaitFor("activity: IncomingCallActivity");
+                Assert.Contains("Call to your line " + second, phone.WaitFor("activity: IncomingCallActivity"));
                 phone.Do("tap incoming_call_activity_end_call_button");
             }
             phone.Do("tap tab_calls");
@@ -176,7 +176,11 @@ namespace TelteVio.Tests
             Assert.Contains("activity: CallsHistoryEditActivity", screen);
             Assert.Matches("(?s)row 0: .*?CheckBoxEdit.*?\"\\+15557770007\".*?row 1: .*?\"7\"", screen);
             phone.Do("tap editMarkAllButton");
-            Assert.DoesNotContain("[unchecked]", phone.Screen());
+            phone.Do("tap editDeleteButton");
+            phone.Do("dialog negative");
+            screen = phone.Screen();
+            Assert.DoesNotContain("[unchecked]", screen);
+            Assert.Contains("#editDeleteButton \"Delete\"\n", screen);
             phone.Do("tap editUnmarkAllButton");
             Assert.DoesNotContain("[checked]", phone.Screen());
             phone.Do("tap CheckBoxEdit");
@@ -188,6 +192,12 @@ namespace TelteVio.Tests
             screen = phone.Screen();
             Assert.Contains("#callsListView [rows 1]", screen);
             Assert.Contains("#callSender \"7\"", screen);
+            // The second line rang last and is the active one; a call back from the first line's logs goes out on it.
+            phone.Do("tap tab_home");
+            phone.Do("tap myNumbersLogsButton");
+            phone.Do("tap parent_view");
+            Assert.Contains("Calling from " + first, phone.WaitFor("activity: OutgoingCallActivity"));
+            phone.Do("tap callEndCallButton");
         }
 
         [Fact]

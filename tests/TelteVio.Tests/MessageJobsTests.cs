@@ -3,10 +3,10 @@ using Xunit;
 
 namespace TelteVio.Tests
 {
-    /// <summary>Message jobs (issue 10), each as its user runs it: the runner's app against the server replacement, SMS from
+    /// <summary>Message jobs, each as its user runs it: the runner's app against the server replacement, SMS from
     /// the phone network through the replacement's webhook, contacts loaded on the device.</summary>
     [Collection("Phone")]
-    public class Issue10JobsTests
+    public class MessageJobsTests
     {
         static Task Sms(string from, string to, string body) =>
             TestBackend.Webhook("/webhook/sms", ("From", from), ("To", to), ("Body", body));
@@ -131,6 +131,9 @@ namespace TelteVio.Tests
             Assert.Contains("#editListView [rows 1]", screen);
             Assert.Contains("#message_text \"two\"", screen);
             phone.Do("tap editMarkAllButton");
+            phone.Do("tap editDeleteButton");
+            phone.Do("dialog negative");
+            Assert.Contains("#editDeleteButton \"Delete\"\n", phone.Screen());
             phone.Do("tap editDeleteButton");
             Assert.Contains("title=\"Delete all\"", phone.Screen());
             phone.Do("dialog positive");

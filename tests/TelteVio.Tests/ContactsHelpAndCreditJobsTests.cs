@@ -4,7 +4,7 @@ namespace TelteVio.Tests
 {
     /// <summary>Contacts, purchase credit, help and terms, contact us, and the screens nothing in the app opens.</summary>
     [Collection("Phone")]
-    public class Issue11JobsTests
+    public class ContactsHelpAndCreditJobsTests
     {
         [Fact]
         public void ContactsListInOrderAndAPickedNumberOfAContactWithSeveralReachesTheDialTab()
@@ -83,9 +83,13 @@ namespace TelteVio.Tests
             phone.SignUpAndLogIn();
             phone.Do("start GetNewNumberActivity");
             phone.WaitFor("row 2: TextView #android:text1 \"Israel\"");
+            phone.Do("back");
+            phone.Do("start GetNewNumberActivity");
+            phone.WaitFor("row 2: TextView #android:text1 \"Israel\"");
             phone.Do("type getNewNumberLocationEditText 212");
             phone.Do("tap getNewNumberSearchSpecificNumberButton");
-            phone.WaitFor("activity: ChooseNumberActivity  [stack: MainActivity > GetNewNumberActivity > ChooseNumberActivity]");
+            Assert.Contains("activity: ChooseNumberActivity  [stack: MainActivity > GetNewNumberActivity > ChooseNumberActivity]",
+                phone.WaitFor("#countryFlagImage [img mipmap/flag_us]"));
             phone.Do("back");
             phone.Do("back");
             phone.Do("start GetNewNumberSettingsActivity Number=+15551230001");

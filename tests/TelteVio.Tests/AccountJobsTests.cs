@@ -3,9 +3,9 @@ using Xunit;
 
 namespace TelteVio.Tests
 {
-    /// <summary>Issue 7, the account jobs: each as its user runs it on the device runner against the server replacement.</summary>
+    /// <summary>Account jobs, each as its user runs it on the device runner against the server replacement.</summary>
     [Collection("Phone")]
-    public class Issue7JobsTests
+    public class AccountJobsTests
     {
         [Fact]
         public void WelcomeLoginAndSignUpButtonsOpenTheirScreens()
