@@ -33,13 +33,12 @@ namespace TelteVio.Common {
         }
 
         /// <summary>
-        /// GetCallsForNumber returns null when nothing matches, so afterwards _userCallsList and
-        /// GetCalls can be null.
+        /// GetCallsForNumber returns null when nothing matches; the cache then holds an empty list.
         /// </summary>
         public void LoadCallsForNumber(string ownNumber) {
             _userCallsList.Clear();
             SettingsManager sm = SettingsManager.Instance;
-            _userCallsList = sm.GetCallsForNumber(ownNumber);
+            _userCallsList = sm.GetCallsForNumber(ownNumber) ?? new List<CallItem>();
             CallsListUpdated?.Invoke(this, null);
         }
 

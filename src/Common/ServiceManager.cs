@@ -411,8 +411,8 @@ namespace TelteVio.Common
         }
 
         /// <summary>
-        /// Unlike the other requests, this returns its result directly. It returns null only when
-        /// an exception is thrown.
+        /// Unlike the other requests, this returns its result directly. It returns null when an
+        /// exception is thrown or the server answers with an error status.
         /// </summary>
         public async Task<string> PerformGetCalledPhoneNumberRequest(string phoneNumber)
         {
@@ -428,8 +428,10 @@ namespace TelteVio.Common
                 // Get the response
                 var response = await httpClient.SendAsync(request);
                 var responseBody = await response.Content.ReadAsStringAsync();
-                // The status code is not checked. Whatever body arrives is returned with every
-                // double quote removed, so a JSON string "\"+15551234567\"" becomes +15551234567.
+                // An error status gives null, as a failed request does. Otherwise the body is returned
+                // with every double quote removed, so a JSON string "\"+15551234567\"" becomes +15551234567.
+                if (!response.IsSuccessStatusCode)
+                    return null;
                 return responseBody.Replace("\"", "");
             }
             catch (Exception ex)
@@ -768,15 +770,15 @@ namespace TelteVio.Common
 
         /// <summary>
         /// Turns an error body into event data. Error ids that are not recognised map to General.
-        /// If deserializing throws, the fresh instance is returned with General as the type and the
-        /// exception message as the description.
+        /// An empty body gives General with no description. If deserializing throws, the fresh
+        /// instance is returned with General as the type and the exception message as the description.
         /// </summary>
         public static RequestFailedEventArgs ParseFailedEventInfo(string responseBody)
         {
             var failedInfo = new RequestFailedEventArgs();
             try
             {
-                failedInfo = JsonConvert.DeserializeObject<RequestFailedEventArgs>(responseBody);
+                failedInfo = JsonConvert.DeserializeObject<RequestFailedEventArgs>(responseBody) ?? failedInfo;
                 failedInfo.ErrorType = GetServiceRequestErrorType(failedInfo.ErrorId);
             }
             catch (Exception ex)

@@ -126,6 +126,8 @@ namespace TelteVio.Common {
         public bool UpdateCoversationReadFlag(long conversationId, bool isRead) {
             bool result = false;
             Conversation convData = GetCoversationById(conversationId);
+            if (convData == null)
+                return result;
 
             convData.IsRead = isRead;
             SQLiteConnection db = null;
@@ -369,6 +371,8 @@ namespace TelteVio.Common {
         public bool UpdateMessageReadFlag(long messageId, bool isRead) {
             bool result = false;
             MessageItem mi = GetMessage(messageId);
+            if (mi == null)
+                return result;
 
             mi.IsRead = isRead;
             SQLiteConnection db = null;

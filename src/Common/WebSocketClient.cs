@@ -53,11 +53,13 @@ namespace TelteVio.Common
 			LoginManager loginManager = LoginManager.Instance;
 			List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
 			headers.Add(new KeyValuePair<string, string>("Authorization", "Bearer " + loginManager.AuthToken));
-			// Detaches the old socket's handlers first so it can no longer raise events here. The
-			// token is read only at this point, so a new token needs another Initialise.
+			// Detaches the old socket's handlers first so it can no longer raise events here, then
+			// closes it. The token is read only at this point, so a new token needs another Initialise.
 			if (_websocket != null)
 			{
+				WebSocket oldWebsocket = _websocket;
 				Uninitialise();
+				oldWebsocket.Close();
 			}
 			_websocket = new WebSocket(CommonDefs.WebSocketUrl, "", null, headers, "", "", WebSocketVersion.Rfc6455);
 
@@ -77,7 +79,7 @@ namespace TelteVio.Common
 		}
 
 		/// <summary>
-		/// Detaches handlers without closing the socket.
+		/// Detaches handlers and disposes the reconnection timer without closing the socket.
 		/// </summary>
 		public void Uninitialise()
 		{
@@ -93,6 +95,7 @@ namespace TelteVio.Common
 			if (_reconnectionTimer != null)
 			{
 				_reconnectionTimer.Elapsed -= ReconnectionTimerElapsed;
+				_reconnectionTimer.Dispose();
 				_reconnectionTimer = null;
 			}
 		}
@@ -156,12 +159,16 @@ namespace TelteVio.Common
 		private void ReconnectionTimerElapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
 			Console.WriteLine("WebSocketClient - ReconnectionTimerElapsed. Atemmpts performed = " + _reconnectAttemptsCount);
-			// At most 5 attempts per outage, 5000 ms apart, so about 25 s. Later ticks do nothing
-			// until StopReconnection resets the count, on a successful open or on CloseConnection.
+			// At most 5 attempts per outage, 5000 ms apart, so about 25 s. The tick after the last
+			// attempt ends the reconnection as failed, so a later drop starts a new one.
 			if (_isReconnectEnabled && _reconnectAttemptsCount < 5)
 			{
 				_reconnectAttemptsCount++;
 				OpenConnection();
+			}
+			else if (_isReconnectEnabled)
+			{
+				StopReconnection(false);
 			}
 		}
 
@@ -231,10 +238,10 @@ namespace TelteVio.Common
 				Console.WriteLine("WebSocketClient - message parsing exception: " + ex.Message);
 				return;
 			}
-			// An empty object like {} is ignored.
+			// An empty object like {}, or one without a Type, is ignored.
 			if (o.HasValues)
 			{
-				string messageType = o[MessageTypeKey].ToString();
+				string messageType = o[MessageTypeKey]?.ToString();
 
 				if (messageType == MessageTypeCallStatusUpdate)
 				{

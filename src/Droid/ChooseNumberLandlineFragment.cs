@@ -71,6 +71,8 @@ namespace TelteVio.Droid
 			if (_adapter != null)
 			{
 				_adapter.BuyNumberButtonPressed -= HandleBuyNumberButtonPressed;
+				// The next view gets its own adapter on the next Update.
+				_adapter = null;
 			}
 		}
 
@@ -86,9 +88,10 @@ namespace TelteVio.Droid
                 // number text, can be resolved back to its details.
                 _mobileNumbersList.AddRange(e);
 
-				// The reply is assumed to belong to the group that was expanded last; a newer
-				// expansion before the reply comes back moves _groupPosition.
-				_areasList [_groupPosition].Numbers = e;
+				// The reply's numbers name their area, so a reply that comes back after a newer
+				// expansion still goes to its own group; an empty reply goes to the group expanded last.
+				int groupPosition = e.Count > 0 ? _areasList.FindIndex (a => a.Area.Code == e [0].AreaCode) : _groupPosition;
+				_areasList [groupPosition].Numbers = e;
 
 				if (_adapter != null)
 				{
@@ -98,7 +101,7 @@ namespace TelteVio.Droid
 					{
 						// The group is expanded again so its new children show after the data
 						// change.
-						_expandableListView.ExpandGroup (_groupPosition);
+						_expandableListView.ExpandGroup (groupPosition);
 					}
 				}
 			}
@@ -134,7 +137,7 @@ namespace TelteVio.Droid
 		#region Public methods
 
 		/// <summary>
-		/// Areas are appended on every call; only the first call creates the adapter.
+		/// Areas are appended on every call; only the first call for a view creates the adapter.
 		/// </summary>
 		public void Update(ref List<AreaEventArgs> landlineNumbersList)
 		{

@@ -52,8 +52,10 @@ namespace TelteVio.Droid
 
 			if (_adapter != null)
 			{
-				// Unhooks the adapter so a destroyed view does not keep forwarding taps.
+				// Unhooks the adapter so a destroyed view does not keep forwarding taps; the next view
+				// gets its own adapter on the next Update.
 				_adapter.BuyNumberButtonPressed -= HandleBuyNumberButtonPressed;
+				_adapter = null;
 			}
 		}
 
@@ -89,7 +91,7 @@ namespace TelteVio.Droid
 		}
 
 		/// <summary>
-		/// The adapter is built only once; later calls replace the stored reference but do not
+		/// The adapter is built once per view; later calls replace the stored reference but do not
 		/// rebind the list view, so _listView must already exist.
 		/// </summary>
 		public void Update(ref List<MobileNumberEventArgs> mobileNumbersList)

@@ -51,8 +51,8 @@ namespace TelteVio.Droid
 
 		public override long GetChildId (int groupPosition, int childPosition)
 		{
-			// The group position is used as the id, so all children in a group share one id.
-			return groupPosition;
+			// The child position is the id, so each child of a group has its own.
+			return childPosition;
 		}
 
 		public override int GetChildrenCount (int groupPosition)
@@ -104,11 +104,15 @@ namespace TelteVio.Droid
 
 						if (voiceIcon != null)
 						{
-							// Icons are only set, never cleared, so a recycled view can keep an
-							// icon from an earlier number.
+							// Icons are cleared for a missing capability, so a recycled view keeps
+							// no icon from an earlier number.
 							if (capabilities.Voice)
 							{
 								voiceIcon.SetImageResource (Resource.Mipmap.img_voice412);
+							}
+							else
+							{
+								voiceIcon.SetImageResource (0);
 							}
 						}
 
@@ -120,6 +124,10 @@ namespace TelteVio.Droid
 							{
 								smsIcon.SetImageResource (Resource.Mipmap.img_message412);
 							}
+							else
+							{
+								smsIcon.SetImageResource (0);
+							}
 						}
 
 						ImageView mmsIcon = view.FindViewById<ImageView> (Resource.Id.mmsIcon);
@@ -129,6 +137,10 @@ namespace TelteVio.Droid
 							if (capabilities.MMS)
 							{
 								mmsIcon.SetImageResource (Resource.Mipmap.img_mms412);
+							}
+							else
+							{
+								mmsIcon.SetImageResource (0);
 							}
 						}
 

@@ -48,16 +48,15 @@ namespace TelteVio.Droid
 			// matching ColorId and TextColorId.
 			_colorsList = new List<int> ();
 			if (_colorsList != null) {
-				// Raw resource ids are stored instead of Resource.Drawable constants, so they must
-				// be kept in step with the generated ids if the drawables change.
-				_colorsList.Add (2130837670); // ic_circle_blue_pin
-				_colorsList.Add (2130837673); // ic_circle_brown_pin
-				_colorsList.Add (2130837676); // ic_circle_gray_pin
-				_colorsList.Add (2130837679); // ic_circle_green_pin
-				_colorsList.Add (2130837682); // ic_circle_magenta_pin
-				_colorsList.Add (2130837685); // ic_circle_orange_pin
-				_colorsList.Add (2130837688); // ic_circle_red_pin
-				_colorsList.Add (2130837691); // ic_circle_yellow_pin
+				// The Resource.Drawable constants follow the generated ids when the drawables change.
+				_colorsList.Add (Resource.Drawable.ic_circle_blue_pin);
+				_colorsList.Add (Resource.Drawable.ic_circle_brown_pin);
+				_colorsList.Add (Resource.Drawable.ic_circle_gray_pin);
+				_colorsList.Add (Resource.Drawable.ic_circle_green_pin);
+				_colorsList.Add (Resource.Drawable.ic_circle_magenta_pin);
+				_colorsList.Add (Resource.Drawable.ic_circle_orange_pin);
+				_colorsList.Add (Resource.Drawable.ic_circle_red_pin);
+				_colorsList.Add (Resource.Drawable.ic_circle_yellow_pin);
 			}
 		}
 
@@ -68,8 +67,8 @@ namespace TelteVio.Droid
 		/// </summary>
 		public int ColorId(int checkedId)
 		{
-			// An id that matches no case is returned unchanged as a view id, not as an index.
-			int id = Resource.Id.BlueColor;
+			// An id that matches no case gives 0, the blue index.
+			int id = 0;
 
 			if (_colorsList != null)
 			{

@@ -272,7 +272,6 @@ namespace TelteVio.Droid
 						// GetCurrentNumber still reports the default number, falling back to the
 						// first line.
 						ShowAllLinesItem (true);
-						LineSwitcherUpdated?.Invoke(this,null);
 
 						var defaultNumber = AppCore.Instance.GetDefaultNumberInfo ();
 						if (defaultNumber != null) {
@@ -281,6 +280,7 @@ namespace TelteVio.Droid
 							_currentNumber = lines [0].PhoneNumber;
 						}
 
+						LineSwitcherUpdated?.Invoke(this,null);
 						return;
 					}
 				} else {
@@ -302,8 +302,8 @@ namespace TelteVio.Droid
 
 				var selectedNumber = lines [item].PhoneNumber;
 
-				LineSwitcherUpdated?.Invoke(this,selectedNumber);
 				_currentNumber = selectedNumber;
+				LineSwitcherUpdated?.Invoke(this,selectedNumber);
 			}
 		}
 

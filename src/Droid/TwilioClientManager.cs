@@ -354,11 +354,13 @@ namespace TelteVio.Droid
 
 		/// <summary>
 		/// Both failure and normal hang-up reset the incoming flag and original number before
-		/// subscribers run, so handlers already see the cleared state.
+		/// subscribers run, so handlers already see the cleared state. A late callback of a call
+		/// dropped for a newer one leaves the newer call's state alone.
 		/// </summary>
 		void ConnectionFailedHandler (object sender, DisconnectedWithErrorEventArgs e)
 		{
-			ResetCurrentConnectionInfo();
+			if (_connection == null || _connection.State == ConnectionState.Disconnected)
+				ResetCurrentConnectionInfo();
 
 			if (OnConnectionFailedToConnect != null)
 			{
@@ -368,7 +370,8 @@ namespace TelteVio.Droid
 
 		void ConnectionDisconnectedHandler (object sender, DisconnectedEventArgs e)
 		{
-			ResetCurrentConnectionInfo();
+			if (_connection == null || _connection.State == ConnectionState.Disconnected)
+				ResetCurrentConnectionInfo();
 
 			if (OnConnectionDisconnected != null)
 			{
@@ -438,7 +441,8 @@ namespace TelteVio.Droid
 
 		/// <summary>
 		/// async void: exceptions from the number lookup are not observable by callers, and
-		/// OnIncomingConnectionReceived fires only after that lookup returns.
+		/// OnIncomingConnectionReceived fires only after that lookup returns, and only while the
+		/// call is still the current one and not ended.
 		/// </summary>
 		private async void HandleIncomingConnection(Device device, IConnection connection)
 		{
@@ -459,7 +463,10 @@ namespace TelteVio.Droid
 
 			var fromNumber = parameters["From"];
 			var toNumber = parameters["To"];
-			_originalToNumber = await AppCore.Instance.RequestCalledPhoneNumber(fromNumber);
+			var originalToNumber = await AppCore.Instance.RequestCalledPhoneNumber(fromNumber);
+			if (_connection != connection || connection.State == ConnectionState.Disconnected)
+				return;
+			_originalToNumber = originalToNumber;
 
 			Console.WriteLine ("[TwilioClientManager] ReceivedIncomingConnectionHandler: from \"{0}\", to \"{1}\", originalTo \"{2}\"", fromNumber, toNumber, _originalToNumber);
 

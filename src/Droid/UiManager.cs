@@ -328,9 +328,9 @@ namespace TelteVio.Droid
 
             if (currentActivity != null)
             {
-                // One dialog is kept between calls. Hiding drops it, so the next show builds a
-                // fresh one for whatever activity is current then. Hiding when none exists still
-                // builds one first, then hides and drops it.
+                // One dialog is kept between calls. Hiding dismisses and drops it, so the next show
+                // builds a fresh one for whatever activity is current then. Hiding when none exists
+                // still builds one first, then dismisses and drops it.
                 if (_progressBar == null)
                 {
                     _progressBar = new CustomProgressDialog(currentActivity, Resource.Style.ProgerssDialogTheme);
@@ -345,7 +345,7 @@ namespace TelteVio.Droid
                     _progressBar.Show();
                 else
                 {
-                    _progressBar.Hide();
+                    _progressBar.Dismiss();
                     _progressBar = null;
                 }
             }

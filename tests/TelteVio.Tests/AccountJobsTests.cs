@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -156,6 +158,19 @@ namespace TelteVio.Tests
             again.Do("home");
             again.Do("row drawerMenuList 0");
             Assert.Contains("#account_settings_use_mobile_data_button [unchecked]", again.Screen());
+        }
+
+        [Fact]
+        public async Task AServerGoneForGoodIsReportedOnceTheSocketStopsReconnecting()
+        {
+            var server = TelteVio.Backend.Server.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default", "Warning" });
+            await server.StartAsync();
+            using var phone = new Phone(backendUrl: server.Urls.First());
+            phone.SignUpAndLogIn();
+            await server.StopAsync(new CancellationToken(true));
+            await server.DisposeAsync();
+            // Five attempts 5 s apart, then the app gives up and says so.
+            phone.WaitFor("message=\"No connection to the server. Check your network and try again.\"", 45);
         }
 
         [Fact]

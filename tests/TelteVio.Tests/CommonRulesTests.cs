@@ -73,6 +73,7 @@ namespace TelteVio.Tests {
             Assert.Equal((1, 1, 2), (_sm.GetMissedMessagesCountForConversation(c.Id), _sm.GetMissedMessagesCountForNumber("+100"), _sm.GetAllMissedMessagesCount()));
             _sm.UpdateCoversationReadFlag(c.Id, true);
             Assert.True(_sm.GetConversation("+100", "+200").IsRead);
+            Assert.False(_sm.UpdateMessageReadFlag(-1, true) || _sm.UpdateCoversationReadFlag(-1, true));
             Assert.False(_sm.GetCoversationById(d.Id).IsRead);
         }
 
@@ -110,6 +111,7 @@ namespace TelteVio.Tests {
         [Fact]
         public void IncomingCallNeverStartedIsStoredAsMissedAndUnviewed() {
             var helper = new CallsHelper();
+            helper.LoadCallsForNumber("+101");
             helper.CallInitiated("+101", "+200", T0, CallType.Incoming);
             helper.CallStarted();
             helper.CallEnded(T0.AddMinutes(2));

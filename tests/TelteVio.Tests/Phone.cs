@@ -31,7 +31,14 @@ namespace TelteVio.Tests
             _process.ErrorDataReceived += (s, e) => { lock (_log) _log.Append(e.Data).Append('\n'); };
             _process.BeginErrorReadLine();
             Last = Read();
+            // The splash screen stays for its startup work; the app is used from the screen after it.
+            FirstScreen = Screen();
+            for (var watch = Stopwatch.StartNew(); Activity == "SplashActivity" && watch.Elapsed.TotalSeconds < 15;)
+                System.Threading.Thread.Sleep(200);
         }
+
+        /// <summary>The screen right after the start.</summary>
+        public string FirstScreen { get; }
 
         /// <summary>The answer to the last command.</summary>
         public string Last { get; private set; }

@@ -9,6 +9,7 @@ namespace TelteVio.Tests
         public void FirstRunSignsUpLogsInAndReachesTheHomeTab()
         {
             using var phone = new Phone();
+            Assert.Contains("activity: SplashActivity", phone.FirstScreen);
             Assert.Equal("WelcomeActivity", phone.Activity);
             phone.SignUpAndLogIn();
             var screen = phone.Screen();

@@ -103,16 +103,11 @@ namespace TelteVio.Droid.Activities
 			{
 				for (int i = 0; i < _listView.Count; i++)
 				{
-					var parentView = _listView.GetChildAt (i);
-					if (parentView != null)
+					if (_adapter.Marks.IsMarked (i))
 					{
-						var checkBox = parentView.FindViewById<CheckBox> (Resource.Id.CheckBoxEdit);
-						if (checkBox != null && checkBox.Checked)
-						{
-							result = true;
+						result = true;
 
-							break;
-						}
+						break;
 					}
 				}
 			}
@@ -129,33 +124,26 @@ namespace TelteVio.Droid.Activities
 				{
 					for (int i = 0; i < _listView.Count; i++)
 					{
-						var parentView = _listView.GetChildAt (i);
-						if (parentView != null)
+						if (_adapter.Marks.IsMarked (i))
 						{
-							var checkBox = parentView.FindViewById<CheckBox> (Resource.Id.CheckBoxEdit);
-							if (checkBox != null && checkBox.Checked)
+							// The position i indexes the list bound to the adapter, the one the
+							// user marked.
+							CallItemEx callItemEx = _adapter [i];
+							if (callItemEx != null)
 							{
-								// The child position i is used as an index into a freshly loaded
-								// list, so this holds only while that list has the same order as
-								// the one bound to the adapter and the first visible row is row
-								// zero.
-								CallItemEx callItemEx = userCallsList [i];
-								if (callItemEx != null)
+								if (callItemEx.Type != CallType.Missed)
 								{
-									if (callItemEx.Type != CallType.Missed)
+									SettingsManager.Instance.RemoveCallItemById (callItemEx.Id);
+								}
+								else
+								{
+									// A missed-call row stands for a group of calls, so every
+									// id in GroupIndexes is removed rather than the row's own
+									// Id.
+									var groupIndexes = callItemEx.GroupIndexes;
+									for (int j = 0; j < groupIndexes.Count; j++)
 									{
-										SettingsManager.Instance.RemoveCallItemById (callItemEx.Id);
-									}
-									else
-									{
-										// A missed-call row stands for a group of calls, so every
-										// id in GroupIndexes is removed rather than the row's own
-										// Id.
-										var groupIndexes = callItemEx.GroupIndexes;
-										for (int j = 0; j < groupIndexes.Count; j++)
-										{
-											SettingsManager.Instance.RemoveCallItemById (groupIndexes [j]);
-										}
+										SettingsManager.Instance.RemoveCallItemById (groupIndexes [j]);
 									}
 								}
 							}
@@ -201,23 +189,15 @@ namespace TelteVio.Droid.Activities
 
 		private bool IsMarkedAllListItem()
 		{
-			// Starts true, so an empty list or one with no visible checkboxes counts as fully
-			// marked, and pressing delete then asks for confirmation to delete everything.
+			// Starts true, so an empty list counts as fully marked, and pressing delete then asks
+			// for confirmation to delete everything.
 			bool result = true;
 
 			if (_listView != null)
 			{
 				for (int i = 0; i < _listView.Count; i++)
 				{
-					var parentView = _listView.GetChildAt (i);
-					if (parentView != null)
-					{
-						var checkBox = parentView.FindViewById<CheckBox> (Resource.Id.CheckBoxEdit);
-						if (checkBox != null)
-						{
-							result = result && checkBox.Checked;
-						}
-					}
+					result = result && _adapter.Marks.IsMarked (i);
 				}
 			}
 
@@ -230,16 +210,10 @@ namespace TelteVio.Droid.Activities
 			{
 				for (int i = 0; i < _listView.Count; i++)
 				{
-					var parentView = _listView.GetChildAt (i);
-					if (parentView != null)
-					{
-						var checkBox = parentView.FindViewById<CheckBox> (Resource.Id.CheckBoxEdit);
-						if (checkBox != null)
-						{
-							checkBox.Checked = mark;
-						}
-					}
+					_adapter.Marks.SetMarked (i, mark);
 				}
+
+				_adapter.NotifyDataSetChanged ();
 			}
 		}
 

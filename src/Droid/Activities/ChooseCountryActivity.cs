@@ -60,6 +60,13 @@ namespace TelteVio.Droid.Activities
 			AppCore.Instance.AvailableCountriesListUpdated += HandleAvailableCountriesListUpdated;
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+
+			AppCore.Instance.AvailableCountriesListUpdated -= HandleAvailableCountriesListUpdated;
+		}
+
 		private void HandleAvailableCountriesListUpdated(object sender, EventArgs e)
 		{
 			_availableCountries = AppCore.Instance.GetAvailableCountries();

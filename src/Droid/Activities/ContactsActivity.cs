@@ -62,7 +62,7 @@ namespace TelteVio.Droid.Activities
 						UiManager.Instance.ShowActivity(intent);
 						Finish();
 					}
-					else
+					else if (count == 1)
 					{
 						string number = numbers[0];
 						// Hands the chosen number back through ContactsManager instead of an

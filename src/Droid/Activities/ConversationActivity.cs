@@ -109,6 +109,7 @@ namespace TelteVio.Droid.Activities
 
                 string number = cursor.GetString(phoneIndex);
                 string name = cursor.GetString(nameIndex);
+                cursor.Close();
 
                 // The number goes through ContactsManager rather than straight into the view.
                 // UpdateContent picks it up through the NumberSelected event.
@@ -491,6 +492,12 @@ namespace TelteVio.Droid.Activities
                     }
                 }
 
+                // Without a stored conversation there is nothing to add the message to.
+                if (_currentConversation == null)
+                {
+                    return false;
+                }
+
                 // The check uses the line's number after any replacement from the stored
                 // conversation.
                 if (!AppCore.Instance.IsSmsCapabilitySupportedByNumber(ownNumber))
@@ -514,10 +521,10 @@ namespace TelteVio.Droid.Activities
 
                 if (message != null)
                 {
-                    if (_outgoingMessagesQueue != null)
+                    if (_outgoingMessagesQueue != null && !string.IsNullOrEmpty(messageText))
                     {
                         // The message is queued before the send request, so the Sent callback
-                        // finds it when it arrives.
+                        // finds it when it arrives; an empty text is neither queued nor sent.
                         _outgoingMessagesQueue.Enqueue(message);
                     }
 

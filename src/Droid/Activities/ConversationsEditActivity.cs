@@ -78,8 +78,7 @@ namespace TelteVio.Droid.Activities
 	    }
 
 	    /// <summary>
-	    /// Only the row views that currently exist are visited. GetChildAt returns null for rows
-	    /// that are not laid out, and those are skipped.
+	    /// Every position is marked, shown or not; the shown rows are bound again to show it.
 	    /// </summary>
 	    private void MarkAll(bool mark)
 	    {
@@ -87,16 +86,9 @@ namespace TelteVio.Droid.Activities
 		    {
 			    for (int i = 0; i < _listView.Count; i++)
 			    {
-				    View childView = _listView.GetChildAt(i);
-				    if (childView != null)
-				    {
-					    CheckBox markCheckBox = childView.FindViewById<CheckBox>(Resource.Id.conversation_edit_list_item_check_box);
-					    if (markCheckBox != null)
-					    {
-						    markCheckBox.Checked = mark;
-					    }
-				    }
-			    }			    
+				    _adapter.Marks.SetMarked(i, mark);
+			    }
+			    _adapter.NotifyDataSetChanged();
 		    }
 	    }
 
@@ -107,19 +99,10 @@ namespace TelteVio.Droid.Activities
 		    {
 			    for (int i = 0; i < _listView.Count; i++)
 			    {
-				    View childView = _listView.GetChildAt(i);
-				    if (childView != null)
+				    if (_adapter.Marks.IsMarked(i))
 				    {
-					    CheckBox markCheckBox = childView.FindViewById<CheckBox>(Resource.Id.conversation_edit_list_item_check_box);
-					    if (markCheckBox != null)
-					    {
-						    if (markCheckBox.Checked)
-						    {
-							    has = true;
-							    break;
-						    }
-					    }
-
+					    has = true;
+					    break;
 				    }
 			    }
 		    }
@@ -127,8 +110,7 @@ namespace TelteVio.Droid.Activities
 	    }
 
 	    /// <summary>
-	    /// Checkbox position i is treated as list index i. This holds only while the row views
-	    /// match the adapter positions one for one.
+	    /// A marked position i deletes the conversation at i in the list bound to the adapter.
 	    /// </summary>
 	    private void RemoveMarkedListItems()
 	    {
@@ -139,20 +121,12 @@ namespace TelteVio.Droid.Activities
 				{
 					for (int i = 0; i < _listView.Count; i++)
 					{
-						View childView = _listView.GetChildAt(i);
-						if (childView != null)
+						if (_adapter.Marks.IsMarked(i))
 						{
-							CheckBox markCheckBox = childView.FindViewById<CheckBox>(Resource.Id.conversation_edit_list_item_check_box);
-							if (markCheckBox != null)
+							Conversation conversation = _adapter[i];
+							if (conversation != null)
 							{
-								if (markCheckBox.Checked)
-								{
-									Conversation conversation = converstaionsList[i];
-									if (conversation != null)
-									{
-										SettingsManager.Instance.RemoveConversation(conversation);
-									}
-								}
+								SettingsManager.Instance.RemoveConversation(conversation);
 							}
 						}
 					}
@@ -179,8 +153,7 @@ namespace TelteVio.Droid.Activities
 		}
 
 		/// <summary>
-		/// Returns true when no checkbox is found at all, because every skipped row counts as
-		/// marked.
+		/// Returns true for an empty list.
 		/// </summary>
 		private bool IsMarkedAllListItem()
 	    {
@@ -189,15 +162,7 @@ namespace TelteVio.Droid.Activities
 			{
 				for (int i = 0; i < _listView.Count; i++)
 				{
-					View childView = _listView.GetChildAt(i);
-					if (childView != null)
-					{
-						CheckBox markCheckBox = childView.FindViewById<CheckBox>(Resource.Id.conversation_edit_list_item_check_box);
-						if (markCheckBox != null)
-						{
-							isMarkedAll &= markCheckBox.Checked;
-						}
-					}
+					isMarkedAll &= _adapter.Marks.IsMarked(i);
 				}
 			}
 		    return isMarkedAll;

@@ -107,11 +107,14 @@ namespace TelteVio.Droid.Activities
             {
                 _searchSpecificNumberButton.Click += (object a, EventArgs c) =>
                 {
+                    // The position indexes _availableCountriesList, which is only set after the
+                    // countries arrive; until a country is selected there is nothing to search.
+                    int index = _spinner.SelectedItemPosition;
+                    if (_availableCountriesList == null || index < 0)
+                        return;
+
                     UiManager.Instance?.ShowProgressBar(true);
 
-                    // The position indexes _availableCountriesList, which is only set after the
-                    // countries arrive.
-                    int index = _spinner.SelectedItemPosition;
                     string isoCode = _availableCountriesList[index]?.IsoCode;
                     string locationString = _locationEditText?.Text;
 

@@ -859,7 +859,7 @@ namespace TelteVio.Droid.Activities
                             {
                                 int callsCount = allCalls.Count;
 
-                                if (callsCount > 0 && pos >= 0 && pos <= callsCount)
+                                if (callsCount > 0 && pos >= 0 && pos < callsCount)
                                 {
                                     string otherNumber = allCalls[pos].OtherNumber;
 
@@ -891,7 +891,7 @@ namespace TelteVio.Droid.Activities
                                 // pos is checked against the same conversation order that was used
                                 // to build the rows, so the row index matches the conversation as
                                 // long as the order has not changed since.
-                                if (conversationCount > 0 && pos >= 0 && pos <= conversationCount)
+                                if (conversationCount > 0 && pos >= 0 && pos < conversationCount)
                                 {
                                     long conversationId = conversations[pos].Id;
                                     string ownNumber = conversations[pos].OwnNumber;

@@ -471,6 +471,8 @@ namespace TelteVio.Droid.Activities
                 if (SupportFragmentManager.FindFragmentByTag(messageFragmentTag) != null)
                 {
                     _messagesFragment = SupportFragmentManager.FindFragmentByTag(messageFragmentTag) as ConversationsFragment;
+                    // A fragment restored with the activity has none of this activity's handlers yet.
+                    _messagesFragment.AllMissedMessagesCountUpdated += HandleAllMissedMessagesCountUpdated;
                 }
                 else
                 {
@@ -487,6 +489,8 @@ namespace TelteVio.Droid.Activities
                 if (SupportFragmentManager.FindFragmentByTag(callsFragmentTag) != null)
                 {
                     _callsFragment = SupportFragmentManager.FindFragmentByTag(callsFragmentTag) as CallsFragment;
+                    _callsFragment.DialButtonPressed += HandleDialButtonPressed;
+                    _callsFragment.AllMissedCallsCountUpdated += HandleAllMissedCallsCountUpdated;
                 }
                 else
                 {
@@ -518,6 +522,10 @@ namespace TelteVio.Droid.Activities
                 if (SupportFragmentManager.FindFragmentByTag(homeFragmentTag) != null)
                 {
                     _homeFragment = SupportFragmentManager.FindFragmentByTag(homeFragmentTag) as HomeFragment;
+                    _homeFragment.MyNumbersSliderCallButtonPressed += HandleMyNumbersSliderCallButtonPressed;
+                    _homeFragment.MyNumbersSliderSMSButtonPressed += HandleMyNumbersSliderSMSButtonPressed;
+                    _homeFragment.MyNumbersSliderLogsButtonPressed += HandleMyNumbersSliderLogsButtonPressed;
+                    _homeFragment.MyNumbersSliderSettingsButtonPressed += HandleMyNumbersSliderSettingsButtonPressed;
                 }
                 else
                 {
@@ -712,6 +720,7 @@ namespace TelteVio.Droid.Activities
 
                     string number = cursor.GetString(indexPhone);
                     string name = cursor.GetString(indexName);
+                    cursor.Close();
 
                     // Only the number is passed on to ContactsManager.
                     ContactsManager.Instance.OnNumberSelected(number);

@@ -28,10 +28,10 @@ namespace TelteVio.Droid.Activities
         {
             base.OnResume();
 
-            // The Task.Delay result is not awaited, so this work ends almost at once.
+            // The work waits out the delay, so the splash screen shows for 5 s.
             Task startupWork = new Task(() => {
                     Log.Debug(TAG, "Performing some startup work that takes a bit of time.");
-                    Task.Delay(5000);
+                    Task.Delay(5000).Wait();
                     Log.Debug(TAG, "Working in the background - important stuff.");
                 });
 

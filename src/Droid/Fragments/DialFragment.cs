@@ -104,8 +104,17 @@ namespace TelteVio.Droid.Fragments
 		}
 
 		/// <summary>
-		/// Only the line switcher is released here. The NumberSelected subscription made in
-		/// InitializeTexts is never removed.
+		/// The NumberSelected subscription made in InitializeTexts goes with the view it writes to.
+		/// </summary>
+		public override void OnDestroyView()
+		{
+			base.OnDestroyView();
+
+			ContactsManager.Instance.NumberSelected -= UpdateDialText;
+		}
+
+		/// <summary>
+		/// Only the line switcher is released here.
 		/// </summary>
 		public override void OnDestroy()
 		{
@@ -127,14 +136,13 @@ namespace TelteVio.Droid.Fragments
 			_dialTextView = _view?.FindViewById<TextView>(Resource.Id.dialTextView);
 			_dialTextNameView = _view?.FindViewById<TextView>(Resource.Id.dialTextNameView);
 
-			// Each new view adds another subscription to the ContactsManager singleton, and that
-			// singleton keeps this fragment reachable.
+			// Each new view subscribes to the ContactsManager singleton; OnDestroyView unsubscribes.
 			ContactsManager.Instance.NumberSelected += UpdateDialText;
 		}
 
 		/// <summary>
 		/// Runs when a contact number is chosen. Replaces the dial text with the formatted number
-		/// and fills in the contact's name if one is found.
+		/// and fills in the contact's name if one is found, else clears the name.
 		/// </summary>
 		private void UpdateDialText(Object sender, String number)
 		{
@@ -156,6 +164,10 @@ namespace TelteVio.Droid.Fragments
 						if ((contact != null) && (string.IsNullOrEmpty(contact.DisplayName) == false))
 						{
 							_dialTextNameView.Text = contact.DisplayName;
+						}
+						else
+						{
+							ClearDialTextNameView();
 						}
 					}
 				}

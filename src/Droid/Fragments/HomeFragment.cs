@@ -54,15 +54,15 @@ namespace TelteVio.Droid.Fragments
 		{
 			base.OnDestroyView();
 
-			// The child fragment instance is kept across view recreation, so its handlers are
-			// removed here. A later ShowMyNumbersFragment reuses the instance without subscribing
-			// again.
+			// The child fragment's handlers are removed here and the instance is dropped, so a
+			// later ShowMyNumbersFragment makes a new one and subscribes to it.
 			if (_myNumbersFragment != null)
 			{
 				_myNumbersFragment.CallButtonPressed -= HandleCallButtonPressed;
 				_myNumbersFragment.SMSButtonPressed -= HandleSMSButtonPressed;
 				_myNumbersFragment.LogsButtonPressed -= HandleLogsButtonPressed;
 				_myNumbersFragment.SettingsButtonPressed -= HandleSettingsButtonPressed;
+				_myNumbersFragment = null;
 			}
 		}
 

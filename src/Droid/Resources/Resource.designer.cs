@@ -1,6 +1,6 @@
 // Resource ids of TelteVio.Droid, kept by hand in step with the files under Resources/, as Xamarin
 // projects keep it (aapt is not run here). Ids follow aapt: 0x7fTTxxxx per type. The eight
-// ic_circle_*_pin ids are fixed: LineColorsUtils stores them as raw numbers.
+// ic_circle_*_pin ids keep the values that LineColorsUtils first stored as raw numbers.
 [assembly: Android.Runtime.ResourceDesigner("TelteVio.Droid.Resource", IsApplication=true)]
 
 namespace TelteVio.Droid

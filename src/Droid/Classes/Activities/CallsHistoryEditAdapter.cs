@@ -11,11 +11,13 @@ namespace TelteVio.Droid.Classes.Activities
 {
 	/// <summary>
 	/// Call history rows with a check box in front, for the calls history edit screen; a tap on a
-	/// check box raises CheckBoxClicked. The rows' check boxes hold the marks.
+	/// check box raises CheckBoxClicked. Marks holds the rows' marks.
 	/// </summary>
 	public class CallsHistoryEditAdapter : CallsAdapter
 	{
 		public event EventHandler CheckBoxClicked;
+
+		public readonly RowMarks Marks = new RowMarks();
 
 		public CallsHistoryEditAdapter(Context context, List<CallItemEx> items) : base(context, items)
 		{
@@ -28,14 +30,8 @@ namespace TelteVio.Droid.Classes.Activities
 			View view = base.GetView(position, convertView, parent);
 
 			// A reused row already has its handler.
-			if (convertView == null)
-			{
-				CheckBox checkBox = view.FindViewById<CheckBox>(Resource.Id.CheckBoxEdit);
-				if (checkBox != null)
-				{
-					checkBox.Click += (sender, e) => CheckBoxClicked?.Invoke(this, EventArgs.Empty);
-				}
-			}
+			Marks.Bind(view.FindViewById<CheckBox>(Resource.Id.CheckBoxEdit), position, convertView == null,
+				() => CheckBoxClicked?.Invoke(this, EventArgs.Empty));
 
 			return view;
 		}

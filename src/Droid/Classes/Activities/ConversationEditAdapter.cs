@@ -11,11 +11,13 @@ namespace TelteVio.Droid.Classes.Activities
 {
 	/// <summary>
 	/// Conversation rows with a check box in front, for the conversations edit screen; a tap on a
-	/// check box raises CheckBoxClicked. The rows' check boxes hold the marks.
+	/// check box raises CheckBoxClicked. Marks holds the rows' marks.
 	/// </summary>
 	public class ConversationEditAdapter : ConversationAdapter
 	{
 		public event EventHandler CheckBoxClicked;
+
+		public readonly RowMarks Marks = new RowMarks();
 
 		public ConversationEditAdapter(Context context, List<Conversation> items) : base(context, items)
 		{
@@ -28,14 +30,8 @@ namespace TelteVio.Droid.Classes.Activities
 			View view = base.GetView(position, convertView, parent);
 
 			// A reused row already has its handler.
-			if (convertView == null)
-			{
-				CheckBox checkBox = view.FindViewById<CheckBox>(Resource.Id.conversation_edit_list_item_check_box);
-				if (checkBox != null)
-				{
-					checkBox.Click += (sender, e) => CheckBoxClicked?.Invoke(this, EventArgs.Empty);
-				}
-			}
+			Marks.Bind(view.FindViewById<CheckBox>(Resource.Id.conversation_edit_list_item_check_box), position, convertView == null,
+				() => CheckBoxClicked?.Invoke(this, EventArgs.Empty));
 
 			return view;
 		}
