@@ -471,8 +471,6 @@ namespace TelteVio.Droid.Activities
                 if (SupportFragmentManager.FindFragmentByTag(messageFragmentTag) != null)
                 {
                     _messagesFragment = SupportFragmentManager.FindFragmentByTag(messageFragmentTag) as ConversationsFragment;
-                    // A fragment restored with the activity has none of this activity's handlers yet.
-                    _messagesFragment.AllMissedMessagesCountUpdated += HandleAllMissedMessagesCountUpdated;
                 }
                 else
                 {
@@ -481,16 +479,12 @@ namespace TelteVio.Droid.Activities
                     {
                         fragmentTransaction.Add(Resource.Id.contentLayout, _messagesFragment, messageFragmentTag);
                         fragmentTransaction.Hide(_messagesFragment);
-
-                        _messagesFragment.AllMissedMessagesCountUpdated += HandleAllMissedMessagesCountUpdated;
                     }
                 }
 
                 if (SupportFragmentManager.FindFragmentByTag(callsFragmentTag) != null)
                 {
                     _callsFragment = SupportFragmentManager.FindFragmentByTag(callsFragmentTag) as CallsFragment;
-                    _callsFragment.DialButtonPressed += HandleDialButtonPressed;
-                    _callsFragment.AllMissedCallsCountUpdated += HandleAllMissedCallsCountUpdated;
                 }
                 else
                 {
@@ -499,9 +493,6 @@ namespace TelteVio.Droid.Activities
                     {
                         fragmentTransaction.Add(Resource.Id.contentLayout, _callsFragment, callsFragmentTag);
                         fragmentTransaction.Hide(_callsFragment);
-
-                        _callsFragment.DialButtonPressed += HandleDialButtonPressed;
-                        _callsFragment.AllMissedCallsCountUpdated += HandleAllMissedCallsCountUpdated;
                     }
                 }
 
@@ -522,10 +513,6 @@ namespace TelteVio.Droid.Activities
                 if (SupportFragmentManager.FindFragmentByTag(homeFragmentTag) != null)
                 {
                     _homeFragment = SupportFragmentManager.FindFragmentByTag(homeFragmentTag) as HomeFragment;
-                    _homeFragment.MyNumbersSliderCallButtonPressed += HandleMyNumbersSliderCallButtonPressed;
-                    _homeFragment.MyNumbersSliderSMSButtonPressed += HandleMyNumbersSliderSMSButtonPressed;
-                    _homeFragment.MyNumbersSliderLogsButtonPressed += HandleMyNumbersSliderLogsButtonPressed;
-                    _homeFragment.MyNumbersSliderSettingsButtonPressed += HandleMyNumbersSliderSettingsButtonPressed;
                 }
                 else
                 {
@@ -536,13 +523,29 @@ namespace TelteVio.Droid.Activities
                         // This one Commit also commits the adds and hides queued above for the
                         // other fragments in the same transaction.
                         fragmentTransaction.Commit();
-
-                        _homeFragment.MyNumbersSliderCallButtonPressed += HandleMyNumbersSliderCallButtonPressed;
-                        _homeFragment.MyNumbersSliderSMSButtonPressed += HandleMyNumbersSliderSMSButtonPressed;
-                        _homeFragment.MyNumbersSliderLogsButtonPressed += HandleMyNumbersSliderLogsButtonPressed;
-                        _homeFragment.MyNumbersSliderSettingsButtonPressed += HandleMyNumbersSliderSettingsButtonPressed;
                     }
                 }
+            }
+
+            // New or restored with the activity, each fragment gets this activity's handlers here;
+            // OnDestroy removes them.
+            if (_callsFragment != null)
+            {
+                _callsFragment.DialButtonPressed += HandleDialButtonPressed;
+                _callsFragment.AllMissedCallsCountUpdated += HandleAllMissedCallsCountUpdated;
+            }
+
+            if (_messagesFragment != null)
+            {
+                _messagesFragment.AllMissedMessagesCountUpdated += HandleAllMissedMessagesCountUpdated;
+            }
+
+            if (_homeFragment != null)
+            {
+                _homeFragment.MyNumbersSliderCallButtonPressed += HandleMyNumbersSliderCallButtonPressed;
+                _homeFragment.MyNumbersSliderSMSButtonPressed += HandleMyNumbersSliderSMSButtonPressed;
+                _homeFragment.MyNumbersSliderLogsButtonPressed += HandleMyNumbersSliderLogsButtonPressed;
+                _homeFragment.MyNumbersSliderSettingsButtonPressed += HandleMyNumbersSliderSettingsButtonPressed;
             }
 
             // ShowFragment hides _currentFragment before showing the target, so this must point at
