@@ -650,17 +650,16 @@ namespace TelteVio.Common
                 var loginManager = LoginManager.Instance;
                 request.Headers.Add("Authorization", "Bearer " + loginManager.AuthToken);
 
-                // Posted as form fields, not as a query string, despite the variable name. "Beta"
-                // is always sent as "false".
-                var requestQueryParams = new Dictionary<string, string>() {
+                // Posted as form fields, not as a query string. "Beta" is always sent as "false".
+                var formPostData = new Dictionary<string, string>() {
                     {"Beta", "false"}
                 };
 
                 // An empty filter is left out entirely, so the search is not narrowed.
                 if (contains != "")
-                    requestQueryParams.Add("Contains", contains);
+                    formPostData.Add("Contains", contains);
 
-                request.Content = new FormUrlEncodedContent(requestQueryParams);
+                request.Content = new FormUrlEncodedContent(formPostData);
 
                 // Get the response
                 var response = await httpClient.SendAsync(request);
