@@ -215,7 +215,6 @@ namespace TelteVio.Common
 
                 // Get the response
                 var response = await httpClient.SendAsync(request);
-                var headerBlob = response.Headers;
                 var responseBody = await response.Content.ReadAsStringAsync();
                 // The status code picks the branch. The body is parsed in both branches, so a
                 // non-JSON body throws and is reported through the catch.
