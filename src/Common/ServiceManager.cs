@@ -1033,9 +1033,9 @@ namespace TelteVio.Common
             if (isSuccess)
             {
                 // An empty JSON array gives an empty list. A body of "null" gives null.
-                var numbersListEventArgs = JsonConvert.DeserializeObject<List<AvailableCountriesEventArgs>>(responseBody);
+                var availableCountries = JsonConvert.DeserializeObject<List<AvailableCountriesEventArgs>>(responseBody);
 
-                OnGetAvailableCountriesListRequestSuccess?.Invoke(this, numbersListEventArgs);
+                OnGetAvailableCountriesListRequestSuccess?.Invoke(this, availableCountries);
             }
             else
             {
