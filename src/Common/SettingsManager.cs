@@ -550,22 +550,22 @@ namespace TelteVio.Common {
                         tempList.Add(currentItem.Id);
 
                         if (nextIndex < count) {
-                            CallItem cii = list[nextIndex];
+                            CallItem nextItem = list[nextIndex];
 
                             // Stops at the first call that is not Missed or that has another
                             // number pair. i is left on the last call absorbed, so the loop's i++
                             // moves on to the next unabsorbed call.
-                            while (cii.Type == CallType.Missed &&
-                                   currentItem.OwnNumber == cii.OwnNumber && currentItem.OtherNumber == cii.OtherNumber) {
+                            while (nextItem.Type == CallType.Missed &&
+                                   currentItem.OwnNumber == nextItem.OwnNumber && currentItem.OtherNumber == nextItem.OtherNumber) {
                                 
-                                tempList.Add(cii.Id);
+                                tempList.Add(nextItem.Id);
 
                                 // Guards the lookahead, so at the list end the final call is
                                 // absorbed and the loop breaks without indexing past count.
                                 if (nextIndex < count - 1) {
                                     i = nextIndex;
                                     nextIndex += 1;
-                                    cii = list[nextIndex];
+                                    nextItem = list[nextIndex];
                                 }
                                 else {
                                     i = nextIndex;
