@@ -25,13 +25,13 @@ namespace TelteVio.Common {
         /// Two lowercase hex digits per byte. Example: {0x0A, 0xFF} gives "0aff". Null input gives
         /// null, and an empty array gives "".
         /// </summary>
-        public static string ToHexString(byte[] hex) {
-            if (hex == null) return null;
-            if (hex.Length == 0) return string.Empty;
+        public static string ToHexString(byte[] bytes) {
+            if (bytes == null) return null;
+            if (bytes.Length == 0) return string.Empty;
 
             var sb = new StringBuilder();
-            for (int i = 0; i < hex.Length; i++)
-                sb.Append(hex[i].ToString("x2"));
+            for (int i = 0; i < bytes.Length; i++)
+                sb.Append(bytes[i].ToString("x2"));
             return sb.ToString();
         }
 
