@@ -245,11 +245,11 @@ namespace TelteVio.Droid.Activities
 
                         // If a stored conversation already exists for this pair of lines, its
                         // history is shown right away.
-                        Conversation conversationId = SettingsManager.Instance.GetConversation(_ownNumber, _otherNumber);
-                        if (conversationId != null)
+                        Conversation conversation = SettingsManager.Instance.GetConversation(_ownNumber, _otherNumber);
+                        if (conversation != null)
                         {
-                            long conversationIdTemp = conversationId.Id;
-                            FillConversationList(conversationIdTemp);
+                            long conversationId = conversation.Id;
+                            FillConversationList(conversationId);
                         }
                     }
                 }
