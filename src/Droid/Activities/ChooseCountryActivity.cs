@@ -268,11 +268,11 @@ namespace TelteVio.Droid.Activities
 				// cast to Items.
 				if(e.View.Tag.Class.SimpleName.Equals("ChooseCountryAdapter_ViewHolderName"))
 				{
-					Classes.UI.Controls.AlphabetList.Items contactItem = (Items)item;
+					Classes.UI.Controls.AlphabetList.Items countryItem = (Items)item;
 
-					if (contactItem != null)
+					if (countryItem != null)
 					{
-						string isoCode = contactItem.GetCountry().IsoCode;
+						string isoCode = countryItem.GetCountry().IsoCode;
 
 						if (!string.IsNullOrEmpty(isoCode))
 						{
