@@ -49,10 +49,10 @@ namespace TelteVio.Droid.Activities
         {
             // After a first successful login the app goes to login; otherwise it goes to the
             // welcome screen.
-            bool isFirstLogin = SettingsManager.IsFirstLoginSuccess();
+            bool firstLoginSucceeded = SettingsManager.IsFirstLoginSuccess();
 
             Intent intent = null;
-            if (isFirstLogin)
+            if (firstLoginSucceeded)
             {
                 intent = new Intent(Application.Context, typeof(LoginActivity));
             }
