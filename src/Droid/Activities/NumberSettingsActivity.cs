@@ -155,7 +155,7 @@ namespace TelteVio.Droid.Activities
             {
                 _clearButton.Click += (a, c) =>
                 {
-                    ClearDialEditText();
+                    ClearDescriptionNameEditText();
                 };
             }
 
@@ -284,7 +284,7 @@ namespace TelteVio.Droid.Activities
             }
         }
 
-        void ClearDialEditText()
+        void ClearDescriptionNameEditText()
         {
             if (_descriptionNameEditText != null)
             {
