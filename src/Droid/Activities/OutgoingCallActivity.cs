@@ -209,10 +209,10 @@ namespace TelteVio.Droid.Activities
                     var info = AppCore.Instance.GetNumberInfo(myNumber);
                     if (info != null)
                     {
-                        var number = info.FriendlyName;
-                        if (!string.IsNullOrEmpty(number))
+                        var friendlyName = info.FriendlyName;
+                        if (!string.IsNullOrEmpty(friendlyName))
                         {
-                            myNumber = number;
+                            myNumber = friendlyName;
                         }
                         var colorId = info.ColorId;
                         var textId = LineColorsUtils.Instance.TextColorId(colorId);
