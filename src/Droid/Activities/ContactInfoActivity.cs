@@ -190,8 +190,7 @@ namespace TelteVio.Droid.Activities
 
             intent.PutExtra("Number", number);
 
-			UiManager uiManager = UiManager.Instance;
-            uiManager.ShowActivity(intent);
+            UiManager.Instance.ShowActivity(intent);
         }
 
         private void OpenConversationActivity(string ownNumber, string otherNumber = "", long conversationId = -1)

@@ -89,8 +89,7 @@ namespace TelteVio.Droid.Activities
         private void MakeRequestAvailableCountries()
         {
             UiManager.Instance?.ShowProgressBar(true);
-            var appCore = AppCore.Instance;
-            appCore?.RequestAvailableCountries();
+            AppCore.Instance?.RequestAvailableCountries();
         }
 
         private void HandleButtonsClicks()

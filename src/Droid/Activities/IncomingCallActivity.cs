@@ -187,8 +187,7 @@ namespace TelteVio.Droid.Activities
 			if (_endCallButton != null)
 			{
 				_endCallButton.Click += (a, c) => {
-					AppCore core = AppCore.Instance;
-					core.TwilioRejectConnection();
+					AppCore.Instance.TwilioRejectConnection();
 					Finish();
 				};
 			}

@@ -680,8 +680,7 @@ namespace TelteVio.Droid.Activities
         {
             Intent intent = new Intent(this, typeof(NumberSettingsActivity));
             intent.PutExtra("Number", number);
-            UiManager uiManager = UiManager.Instance;
-            uiManager.ShowActivity(intent);
+            UiManager.Instance.ShowActivity(intent);
         }
 
         #region Event Handlers
@@ -782,10 +781,9 @@ namespace TelteVio.Droid.Activities
         {
             base.OnResume();
 
-            Intent intent = Intent;
             // This runs on every resume, not only after a new intent, so the same intent is handed
             // over again each time the activity returns to the foreground.
-            AppCore.Instance.HandleIntent(intent);
+            AppCore.Instance.HandleIntent(Intent);
         }
 
         #region IOnTabClickListener implementation

@@ -487,8 +487,7 @@ namespace TelteVio.Droid.Activities
                 // this may call Finish again.
                 _endCallButton.Click += (object a, EventArgs c) =>
                 {
-                    AppCore appCore = AppCore.Instance;
-                    appCore.TwilioDisconnect();
+                    AppCore.Instance.TwilioDisconnect();
                     Finish();
                 };
             }

@@ -93,8 +93,7 @@ namespace TelteVio.Droid.Activities
         private void signUpButtonPressed()
         {
             UiManager.Instance.ShowProgressBar(true);
-            AppCore appCore = AppCore.Instance;
-            appCore.RegisterAccount(_username.Text, _password.Text, _reenterPassword.Text);
+            AppCore.Instance.RegisterAccount(_username.Text, _password.Text, _reenterPassword.Text);
         }
 
         private void AccountRegisterSuccessHandler(object sender, EventArgs e)
