@@ -246,7 +246,7 @@ namespace TelteVio.Droid.Activities
                             string phoneNumber = data[i].PhoneNumber;
                             string countryIso = data[i].Country;
 
-                            View defaultPointIndicator = (View)view.FindViewById(Resource.Id.account_settings_default_point_id);
+                            View defaultPointIndicator = view.FindViewById(Resource.Id.account_settings_default_point_id);
                             if (defaultPointIndicator != null)
                             {
                                 // Only the default number shows its marker; the others use
