@@ -72,7 +72,6 @@ namespace TelteVio.Droid.Activities
         {
             UiManager.Instance.ShowProgressBar(false);
             string message;
-            ServiceRequestErrorType errorType = args.ErrorType;
             switch (args.ErrorType)
             {
                 case ServiceRequestErrorType.ChangePasswordInvalidValueOldPaasword:

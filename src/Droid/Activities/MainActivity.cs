@@ -311,8 +311,6 @@ namespace TelteVio.Droid.Activities
             // must be unique.
             int menuItemID = _drawerMenuItems[e.Position].Tag;
 
-            string title = GetString(Resource.String.accountSettings);
-
             switch (menuItemID)
             {
                 case Resource.String.accountSettings:
