@@ -1,4 +1,4 @@
-namespace TelteVio.Droid.Scrollswetness
+namespace TelteVio.Droid.Enums
 {
 	public enum ScrollDirection
 	{
