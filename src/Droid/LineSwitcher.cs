@@ -432,7 +432,7 @@ namespace TelteVio.Droid
 		{
 			if (_view != null) {
 
-				var allLines = _view.FindViewById<LinearLayout> (Resource.Id.lineItem);
+				var lineItem = _view.FindViewById<LinearLayout> (Resource.Id.lineItem);
 				var icon = _view.FindViewById<ImageView> (Resource.Id.lineItemIcon);
 				var lineName = _view.FindViewById<TextView> (Resource.Id.lineItemText);
 
@@ -442,8 +442,8 @@ namespace TelteVio.Droid
 				var backgroundResId = LineColorsUtils.Instance.LineBackgroundIconId (item);
 				var iconResId = LineColorsUtils.Instance.LineIconId (item);
 
-				if (allLines != null) {
-					allLines.SetBackgroundResource (backgroundResId);
+				if (lineItem != null) {
+					lineItem.SetBackgroundResource (backgroundResId);
 				}
 
 				var color = new Color(ContextCompat.GetColor(_view.Context, lineNameColorId));
