@@ -310,9 +310,9 @@ namespace TelteVio.Droid.Fragments
 					if (editTextData.Length > 0)
 					{
 						// Remove(0) drops the whole string, so this clears the text.
-						int lastIndex = 0;
+						int startIndex = 0;
 
-						_dialTextView.Text = editTextData.Remove(lastIndex);
+						_dialTextView.Text = editTextData.Remove(startIndex);
 					}
 				}
 			}
