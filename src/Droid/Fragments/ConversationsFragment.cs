@@ -111,9 +111,7 @@ namespace TelteVio.Droid.Fragments
 
 			activityIntent.PutExtra("Number", ownNumber);
 
-			var uiManager = UiManager.Instance;
-
-			uiManager.ShowActivity(activityIntent);
+			UiManager.Instance.ShowActivity(activityIntent);
 		}
 
 		public void SetUpLineSwitcherDefaultState()
@@ -305,9 +303,7 @@ namespace TelteVio.Droid.Fragments
 			activityIntent.PutExtra("OtherNumber", otherNumber);
 			activityIntent.PutExtra("ConversationId", conversationId.ToString());
 
-			var uiManager = UiManager.Instance;
-
-			uiManager.ShowActivity(activityIntent);
+			UiManager.Instance.ShowActivity(activityIntent);
 		}
 
 		/// <summary>
@@ -349,11 +345,9 @@ namespace TelteVio.Droid.Fragments
 
 							UpdatePage();
 
-							var uiManager = UiManager.Instance;
-
 							// The conversations toolbar button is shown only when there is at
 							// least one conversation.
-							uiManager.ShowToolbarButtonForConversations(true);
+							UiManager.Instance.ShowToolbarButtonForConversations(true);
 						}
 					}
 					else
@@ -362,9 +356,7 @@ namespace TelteVio.Droid.Fragments
 
 						UpdatePage();
 
-						var uiManager = UiManager.Instance;
-
-						uiManager.ShowToolbarButtonForConversations(false);
+						UiManager.Instance.ShowToolbarButtonForConversations(false);
 					}
 				}
 

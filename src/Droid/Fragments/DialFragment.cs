@@ -452,8 +452,7 @@ namespace TelteVio.Droid.Fragments
 		{
 			Android.Content.Intent activityIntent = new Android.Content.Intent(Application.Context, typeof(IncomingCallActivity));
 
-			var uiManager = UiManager.Instance;
-			uiManager.ShowActivity(activityIntent);
+			UiManager.Instance.ShowActivity(activityIntent);
 		}
 
 		private void ShowOutgoingCallActivity(string number)
@@ -462,8 +461,7 @@ namespace TelteVio.Droid.Fragments
 
 			activityIntent.PutExtra("Number", number);
 
-			var uiManager = UiManager.Instance;
-			uiManager.ShowActivity(activityIntent);
+			UiManager.Instance.ShowActivity(activityIntent);
 		}
 
 		private void ShowContactPickerActivity()

@@ -52,9 +52,7 @@ namespace TelteVio.Droid.Fragments
 			// this fragment being attached.
 			Android.Content.Intent activityIntent = new Android.Content.Intent(Android.App.Application.Context, typeof(ChooseCountryActivity));
 
-			var uiManager = UiManager.Instance;
-
-			uiManager.ShowActivity(activityIntent);
+			UiManager.Instance.ShowActivity(activityIntent);
 		}
 	}
 }
