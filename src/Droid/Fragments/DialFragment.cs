@@ -213,12 +213,12 @@ namespace TelteVio.Droid.Fragments
 			_dialpadButton0 = _view?.FindViewById<LinearLayout>(Resource.Id.rLayoutDialpadButton0);
 			_dialpadButtonPound = _view?.FindViewById<LinearLayout>(Resource.Id.rLayoutDialpadButtonPound);
 
-			FillContentNavigationButtons();
+			FillContentDialButtons();
 			HandleDialButtonsClicks();
 			HandleCallButtonState();
 		}
 
-		void FillContentNavigationButtons()
+		void FillContentDialButtons()
 		{
 			FillDialImageButton(_dialpadButton1, Resource.String.symbol1);
 			FillDialTextButton(_dialpadButton2, Resource.String.symbol2, Resource.String.letters2);
