@@ -279,7 +279,7 @@ namespace TelteVio.Droid.Activities
             _keypadButton0 = FindViewById<LinearLayout>(Resource.Id.button0);
             _keypadButtonPound = FindViewById<LinearLayout>(Resource.Id.buttonPound);
 
-            FillContentNavigationButtons();
+            FillContentDialButtons();
             HandleKeyPadButtonsClicks();
         }
 
@@ -416,7 +416,7 @@ namespace TelteVio.Droid.Activities
         /// <summary>
         /// Key 1 gets only its main label. The others also get a secondary label under the digit.
         /// </summary>
-        private void FillContentNavigationButtons()
+        private void FillContentDialButtons()
         {
             FillDialImageButton(_keypadButton1, Resource.String.key_one);
             FillDialTextButton(_keypadButton2, Resource.String.key_two, Resource.String.key_two_content);
